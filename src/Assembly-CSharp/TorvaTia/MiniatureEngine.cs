@@ -1,0 +1,17 @@
+namespace TorvaTia
+{
+    public class MiniatureEngine
+    {
+        #region Variables
+
+        #endregion
+
+        #region Constructors
+
+        public MiniatureEngine()
+        {
+        }
+
+        #endregion
+    }
+}

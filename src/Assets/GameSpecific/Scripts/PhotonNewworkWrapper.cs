@@ -1,0 +1,12 @@
+public class PhotonNewworkWrapper
+    : TorvaTia.IPhotonNetworkWrapper
+{
+    public PhotonNewworkWrapper()
+    {
+    }
+
+    public Room room
+    {
+        get { return PhotonNetwork.room; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace LegacySystem
+{
+	public delegate void ParameterizedThreadStart(object target);
+}

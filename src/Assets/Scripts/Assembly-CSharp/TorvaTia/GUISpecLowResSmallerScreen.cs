@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace TorvaTia
+{
+    public class GUISpecLowResSmallerScreen : GUISpecLowResBiggerScreen
+    {
+        public GUISpecLowResSmallerScreen()
+        : base()
+        {
+        }
+        
+        public override float LabelVerticalMargin { get { return base.LabelVerticalMargin * 0.75f; } }
+        
+        public override Vector2 NewMiniaturePortraitSize { get { return new Vector2(base.ThumbnailDisplayTallWidth, base.ThumbnailDisplaySize); } }
+        
+        public override float ThumbnailDisplaySize { get { return base.ThumbnailDisplaySize * 0.75f; } }
+        public override float ThumbnailDisplayTallWidth { get { return base.ThumbnailDisplayTallWidth * 0.75f; } }
+        public override Vector2 ThumbnailMargin { get { return base.ThumbnailMargin * 0.75f; } }
+        public override Vector2 ThumbnailNameSize { get { return base.ThumbnailNameSize * 0.75f; } }
+    }
+}

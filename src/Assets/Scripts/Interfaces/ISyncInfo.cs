@@ -1,0 +1,4 @@
+public interface ISyncInfo
+{
+	bool IsBusy { get; }
+}

@@ -1,0 +1,7 @@
+public interface ITabletopControllerUpdater : ITabletopControllerInfo
+{
+	#region Methods
+	void Update();
+	void LateUpdate();
+	#endregion
+}

@@ -1,0 +1,9 @@
+namespace TorvaTia
+{
+	public class GameManager
+	{
+		public GameManager()
+		{
+		}
+	}
+}

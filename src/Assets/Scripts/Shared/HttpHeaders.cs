@@ -1,0 +1,11 @@
+namespace TorvaTia
+{
+	public class HttpHeaders
+	{
+		public const string ContentType = "Content-Type";
+
+		public HttpHeaders()
+		{
+		}
+	}
+}

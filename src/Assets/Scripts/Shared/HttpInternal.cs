@@ -1,0 +1,9 @@
+using MiniJSON;
+using ZalraDor;
+
+public class HttpInternal
+{
+	public HttpInternal()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+public interface IVisibilityTracker
+{
+	bool IsVisible
+	{
+		get;
+	}
+
+	void Init(Action onBecameInvisible, Action onBecameVisible);
+}

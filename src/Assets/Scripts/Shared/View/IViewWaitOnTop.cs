@@ -1,0 +1,6 @@
+using TorvaTia;
+
+public interface IViewWaitOnTop : IVisualOnlyView
+{
+	void Init(IVisualOnlyViewController visualOnlyViewController, IGUIMaker guiMaker, ZalraDor.IGUIUtils guiUtils, string message);
+}

@@ -1,0 +1,8 @@
+public interface IVisualOnlyView
+{
+	void OnGUI();
+
+	void Update();
+
+	void LateUpdate();
+}

@@ -1,0 +1,9 @@
+using System;
+
+public interface IGameAuthority
+{
+	event Action<GameAuthority.eKind> Changed;
+	GameAuthority.eKind Current { get; }
+
+	void MapReplaced(bool chosenLocally);
+}

@@ -1,0 +1,7 @@
+using ZalraDor;
+
+public interface IMapGrid : IGameObjectWrapper, IHasGameObjectWrapper
+{
+	bool Gridded { get; set; }
+	bool Visible { get; set; }
+}

@@ -1,0 +1,4 @@
+public interface ISettingsMultiplayer
+{
+	void Init(ISettings settings, IMultiplayerManager multiplayer);
+}

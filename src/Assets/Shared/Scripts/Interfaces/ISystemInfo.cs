@@ -1,0 +1,4 @@
+public interface ISystemInfo
+{
+	string DeviceUniqueIdentifier { get; }
+}

@@ -1,0 +1,4 @@
+public interface IViewBackBehaviour : IViewBehaviour
+{
+	void OnBackPressed();
+}

@@ -1,0 +1,4 @@
+public interface IViewBehaviour : IView
+{
+	bool UserInteractionEnabled { get; set; }
+}

@@ -1,0 +1,4 @@
+public interface INotificationController
+{
+	void Remove(NotificationBehaviour notification);
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ZalraDor
+{
+    public interface ITabletopLabelledObjects
+    {
+        bool TryGetLabelledObject(Guid guid, out ILabelledObject labelledObject);
+    }
+}

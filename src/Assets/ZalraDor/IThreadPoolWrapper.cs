@@ -1,0 +1,9 @@
+using System.Threading;
+
+namespace ZalraDor
+{
+    public interface IThreadPoolWrapper
+    {
+        void QueueUserWorkItem(WaitCallback callback);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ZalraDor
+{
+    public interface IThumbnailedItemUser : IJSONable, IThumbnailedItem
+    {
+        void DeleteFilesAsync(Action onComplete);
+    }
+}

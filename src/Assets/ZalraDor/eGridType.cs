@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public enum eGridType
+    {
+        Square
+    }
+}

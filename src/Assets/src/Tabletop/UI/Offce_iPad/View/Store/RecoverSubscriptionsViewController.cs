@@ -1,0 +1,11 @@
+using UnityEngine;
+using TorvaTia; 
+using ZalraDor;
+
+public class RecoverSubscriptionsViewController : VisualOnlyViewController, IRecoverSubscriptionsViewController
+{
+	public RecoverSubscriptionsViewController(IViewControllerFactory vcf)
+		: base(vcf)
+	{
+	}
+}

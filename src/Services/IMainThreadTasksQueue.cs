@@ -1,0 +1,9 @@
+using System;
+
+namespace ZalraDor
+{
+    public interface IMainThreadTasksQueue
+    {
+        void Enqueue(Action task);
+    }
+}

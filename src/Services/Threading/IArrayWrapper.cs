@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface IArrayWrapper<T>
+    {
+        T this[int index] { get; set; }
+    }
+}

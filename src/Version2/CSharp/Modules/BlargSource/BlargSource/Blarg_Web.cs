@@ -1,0 +1,5 @@
+using TorvaTia;
+
+class Blarg_Web
+{
+}

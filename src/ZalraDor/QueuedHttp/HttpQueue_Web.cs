@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Assertions;
+using MiniJSON;
+
+namespace ZalraDor
+{
+    /// <summary>
+    /// Web platform override of supposed platform-independent HTTP methods.
+    /// Uses a coroutine on behaviour.
+    /// </summary>
+    class HttpQueue_Web
+    {
+        public HttpQueue_Web()
+        {
+        
+        }
+
+        
+    }
+}

@@ -1,0 +1,13 @@
+namespace DraleVik
+{
+    public class MyClassInLib
+    {
+        public MyClassInLib()
+        { }
+
+        public int DoSomethingThree()
+        {
+            return 3;
+        }
+    }
+}

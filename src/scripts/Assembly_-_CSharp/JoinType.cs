@@ -1,0 +1,6 @@
+internal enum JoinType
+{
+	CreateGame,
+	JoinGame,
+	JoinRandomGame
+}

@@ -1,0 +1,8 @@
+public enum PhotonTargets
+{
+	All,
+	Others,
+	MasterClient,
+	AllBuffered,
+	OthersBuffered
+}

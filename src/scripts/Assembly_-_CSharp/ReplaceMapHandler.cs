@@ -1,0 +1,1 @@
+public delegate void ReplaceMapHandler(object sender, ReplaceMapEventArgs me);

@@ -1,0 +1,4 @@
+namespace TorvaTia
+{
+	public delegate void AddBoardPieceHandler(object sender, AddBoardPieceEventArgs me);
+}

@@ -1,0 +1,6 @@
+public enum ViewSynchronization
+{
+	Off,
+	ReliableDeltaCompressed,
+	Unreliable
+}

@@ -1,0 +1,5 @@
+public enum eBoardPieceFormFactor
+{
+	Card,
+	Token
+}

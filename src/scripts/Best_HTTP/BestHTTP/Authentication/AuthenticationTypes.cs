@@ -1,0 +1,10 @@
+namespace BestHTTP.Authentication
+{
+	public enum AuthenticationTypes
+	{
+		//Reserved
+		Unknown,
+		Basic,
+		Digest
+	}
+}

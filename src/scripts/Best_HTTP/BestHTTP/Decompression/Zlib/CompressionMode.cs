@@ -1,0 +1,8 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	public enum CompressionMode
+	{
+		Compress,
+		Decompress
+	}
+}

@@ -1,0 +1,10 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	// DEFLATE algorithm type to use 
+	internal enum DeflateFlavor
+	{
+		Store,
+		Fast,
+		Slow
+	}
+}

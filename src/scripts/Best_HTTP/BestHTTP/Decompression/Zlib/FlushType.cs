@@ -1,0 +1,12 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	// Flush type. 
+	public enum FlushType
+	{
+		None,
+		Partial,
+		Sync,
+		Full,
+		Finish
+	}
+}

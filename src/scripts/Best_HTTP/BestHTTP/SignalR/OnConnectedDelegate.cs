@@ -1,0 +1,4 @@
+namespace BestHTTP.SignalR
+{
+	public delegate void OnConnectedDelegate(Connection connection);
+}

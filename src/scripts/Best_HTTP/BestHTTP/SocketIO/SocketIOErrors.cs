@@ -1,0 +1,12 @@
+namespace BestHTTP.SocketIO
+{
+	public enum SocketIOErrors
+	{
+		UnknownTransport,
+		UnknownSid,
+		BadHandshakeMethod,
+		BadRequest,
+		Internal,
+		User
+	}
+}

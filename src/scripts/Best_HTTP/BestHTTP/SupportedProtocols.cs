@@ -1,0 +1,11 @@
+namespace BestHTTP
+{
+	public enum SupportedProtocols
+	{
+		//Reseved
+		Unknown,
+		HTTP,
+		WebSocket,
+		ServerSentEvents
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace BestHTTP.WebSocket
+{
+	/// <summary>
+	/// Delegate for the WebSocket.OnOpen event.
+	/// </summary>
+	public delegate void OnWebSocketOpenDelegate(WebSocket webSocket);
+}

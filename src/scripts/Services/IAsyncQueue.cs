@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface IAsyncQueue<T>
+    {
+        void Enqueue(AsyncQueue<T>.AsyncQueueAction task);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface IHasGameObjectWrapper
+    {
+        UnityEngine.GameObject GameObject { get; }
+    }
+}

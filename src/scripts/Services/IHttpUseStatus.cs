@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IHttpUseStatus
+    {
+        bool HttpInUse { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZalraDor
+{
+    public interface ILabelManager
+    {
+        void OnBecameVisible(ILabelledObject mini);
+        void OnBecameInvisible(ILabelledObject mini);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZalraDor
+{
+    public interface ILabelledObjectEditable : ILabelledObject
+    {
+        new string EscapedLabelText { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalraDor
+{
+    public interface IMessageDisplayPrefs
+    {
+        bool CanShow(string message);
+        void Clear();
+        void DontShow(string message);
+    }
+}

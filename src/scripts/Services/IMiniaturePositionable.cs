@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+namespace ZalraDor
+{
+    public interface IMiniaturePositionable : IEquatable<IMiniatureInfo>, ILabelledObject, ILabelledObjectEditable, IMiniatureInfo
+    {
+        new Vector3 Position { get; set; }
+        new Quaternion Rotation { get; set; }
+        void SetPositionLocally(Vector3 position);
+        void TurnAntiClockwise(IRules rules);
+        void TurnClockwise(IRules rules);
+    }
+}

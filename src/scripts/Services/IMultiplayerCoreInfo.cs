@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface IMultiplayerCoreInfo
+    {
+        bool InGame { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface INotificationDisplayer
+    {
+        void ShowMessage(string message, bool dismissablePermanently);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface INotifier
+    {
+        INotificationDisplayer NotificationDisplayer { get; }
+    }
+}

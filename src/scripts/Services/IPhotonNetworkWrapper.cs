@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface IPhotonNetworkWrapper
+    {
+        int AllocateViewID();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalraDor
+{
+    public interface IPlatform
+    {
+        bool SubscriptionHasFreeTrial { get; }
+    }
+}

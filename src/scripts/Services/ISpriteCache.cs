@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZalraDor
+{
+    public interface ISpriteCache
+    {
+        bool TryGetSprite(string path, out Sprite sprite);
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IPhotonNetworkWrapper
+    {
+        Room room { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DraleVik
+{
+	public interface IGooglePlayDownloader
+	{
+		void FetchOBB();
+
+		bool MainOBBFileIsPresent();
+	}
+}

@@ -1,0 +1,7 @@
+namespace DraleVik
+{
+	internal interface IStateTransitions
+	{
+		void OnSetUsernameFailed(string errorDescription);
+	}
+}

@@ -1,0 +1,4 @@
+namespace DraleVik
+{
+	public delegate void UnityCallbackMessage(string message);
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IPoppedOverViewController
+    {
+        bool UserInteractionIsEnabled { set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IBackView : IView
+    {
+        event GUIEventHandler BackEvent;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IEditItemInCollectionPopoverViewController : IPopoverViewController
+    {
+        event GUIEventHandler RemoveEvent;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IEditMapInCollectionPopoverView : IPopoverView
+    {
+        event GUIEventHandler RemoveEvent;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IEditMiniInCollectionPopoverView : IPopoverView
+    {
+        event GUIEventHandler RemoveEvent;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface IEditMiniOnBoardPopoverView : IPopoverView
+    {
+        event GUIEventHandler RemoveEvent;
+    }
+}

@@ -1,0 +1,8 @@
+namespace TorvaTia
+{
+    public interface IEditMiniOnBoardPopoverViewController : IPopoverViewController
+    {
+        event GUIEventHandler RemoveMiniatureEvent;
+        bool NoManipulation { get; }
+    }
+}

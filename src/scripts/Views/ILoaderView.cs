@@ -1,0 +1,8 @@
+namespace TorvaTia
+{
+    public interface ILoaderView : IView
+    {
+        event GUIEventHandler StartEvent;
+        event GUIEventHandler QuitEvent;
+    }
+}

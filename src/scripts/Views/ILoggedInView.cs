@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+    public interface ILoggedInView : IBackView
+    {
+        event GUIEventHandler LogOutEvent;
+    }
+}

@@ -1,0 +1,5 @@
+namespace TorvaTia
+{
+    public delegate void RectEventHandler(object sender, RectEventArgs re);
+    public delegate void StringEventHandler(object sender, StringEventArgs se);
+}
