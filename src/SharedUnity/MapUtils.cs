@@ -76,6 +76,13 @@ namespace ZalraDor
             return snapPosition;
         }
 
+        // Texture scale and offset that lay a map of mapSize squares, centred at mapOffset, over the ground's x and z.
+        public static void SetUpGrid(Vector2 mapOffset, float mapSize, out Vector2 offset, out Vector2 scale)
+        {
+            scale = new Vector2(1f / mapSize, 1f / mapSize);
+            offset = new Vector2(0.5f - mapOffset.x / mapSize, 0.5f - mapOffset.y / mapSize);
+        }
+
         public static List<Vector3> SquaresCoveredByMiniature(IMiniatureInfo mini, float size)
         {
             var squaresCovered = new List<Vector3>();

@@ -26,7 +26,7 @@ public class SceneManagerInternal {
     public void ClearTabletopThenLoadScenario(SerializableScene scenario, SceneManagerState state) {
         SafeDebug.Log("SceneManagerInternal.LoadSceanrio()");
         state.TabletopControllerQueue.Enqueue(new AsyncQueue<ITabletopController>.AsyncQueueAction((tc, onComplete) => {
-            if (state.GameAuthority.Current == GameAuthority.eKind.Client || state.GameAuthority.Current == GameAuthority.eKind.StandaloneGM) {
+            if (state.GameAuthority.Current == GameAuthority.eKind.MultiplayerGM || state.GameAuthority.Current == GameAuthority.eKind.StandaloneGM) {
                 state.MiniatureManager.RemoveAllUnlockedAsync(tc, () => { LoadScenario(scenario, tc, onComplete, state); });
             } else {
                 state.MiniatureManager.RemoveAllAsync(tc, () => { LoadScenario(scenario, tc, onComplete, state); });
@@ -40,7 +40,7 @@ public class SceneManagerInternal {
     }
     public void JSONableAsync(bool overrideToUseForegroundProcessing, Action<object> onJSONable, ITabletopController tabletopController, Action onComplete, SceneManagerState state) {
         tabletopController.GetSerializableTabletopAsync(sTabletop => {
-            var isGM = (state.GameAuthority.Current == GameAuthority.eKind.Client) || (state.GameAuthority.Current == GameAuthority.eKind.StandaloneGM);
+            var isGM = (state.GameAuthority.Current == GameAuthority.eKind.MultiplayerGM) || (state.GameAuthority.Current == GameAuthority.eKind.StandaloneGM);
             var serializableScene = new SerializableScene(state.CameraController, isGM, state.Settings, sTabletop);
             if (overrideToUseForegroundProcessing) {
                 var jsonable = serializableScene.JSONable(state.JSONHelper);
@@ -120,7 +120,7 @@ public class SceneManagerInternal {
         }));
     }
     public void ReplaceMap(ReplaceMapEventArgs me, bool chosenLocally, bool isInitialPlacement, bool showExtents, ITabletopController tabletopController, Action onComplete, SceneManagerState state) {
-        if (state.GameAuthority.Current == GameAuthority.eKind.Client || state.GameAuthority.Current == GameAuthority.eKind.StandaloneGM) {
+        if (state.GameAuthority.Current == GameAuthority.eKind.MultiplayerGM || state.GameAuthority.Current == GameAuthority.eKind.StandaloneGM) {
             state.MiniatureManager.RemoveAllUnlockedAsync(tabletopController, () => { ReplaceMapAfterMinisCleared(me, chosenLocally, isInitialPlacement, showExtents, tabletopController, onComplete, state); });
         } else {
             ReplaceMapAfterMinisCleared(me, chosenLocally, isInitialPlacement, showExtents, tabletopController, onComplete, state);

@@ -1038,7 +1038,7 @@ public class GUIView : IView, IVisualOnlyView
 		return GUI.TextField(area, text, maxLength);
 	}
 
-	protected string TextFieldAlignedTopLeft(Vector2 topLeft, float width, string text, int maxLength)
+	protected string TextFieldAlignedTopLeft(Vector2 topLeft, float width, string text, int maxLength = -1)
 	{
 		float height = GUI.skin.textField.CalcHeight(new GUIContent(text), width);
 		height *= DimensionFactorOfSafety;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalraDor;
 
 namespace DraleVik
 {

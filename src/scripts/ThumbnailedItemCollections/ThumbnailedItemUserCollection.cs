@@ -34,6 +34,10 @@ namespace ZalraDor
             Changed();
         }
 
+        public void AddFolder(IThumbnailedItemUserCollection<T> collection) { base.AddFolder(collection); }
+
+        public bool TryGetFolder(int index, out IThumbnailedItemUserCollection<T> collection) { IThumbnailedItemCollection<T> folder; base.TryGetFolder(index, out folder); collection = folder as IThumbnailedItemUserCollection<T>; return collection != null; }
+
         public abstract void LoadUserItemsAsync(IJSONHelper jsonHelper, Action onComplete, Action<string> onFailed);
 
         /// <summary>

@@ -120,6 +120,25 @@ namespace DraleVik
             }
         }
 
+        // The table is only asked for SAS URLs, so it keeps no rows.
+        public override void Clear()
+        {
+        }
+
+        protected override bool Deserialize(List<object> jsonList)
+        {
+            foreach (var obj in jsonList)
+            {
+                var item = new BlobsTableItem();
+                item.Init(logger);
+                if (!(obj is Dictionary<string, object>) || !item.Deserialize((Dictionary<string, object>)obj))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         private const string ParameterNameSasUrl = "sasUrl";
 
         private Action<string> onSucceeded;
@@ -146,6 +165,20 @@ namespace DraleVik
         public void Init(ZalraDor.ILogger logger)
         {
             this.logger = logger;
+        }
+
+        public bool Deserialize(Dictionary<string, object> jsonDict)
+        {
+            object value;
+            if (jsonDict.TryGetValue(ParameterNameBlobName, out value) && value is string)
+            {
+                blobName = (string)value;
+            }
+            if (jsonDict.TryGetValue(ParameterNameContainerName, out value) && value is string)
+            {
+                containerName = (string)value;
+            }
+            return true;
         }
 
         public string SerializeDirty()

@@ -95,7 +95,7 @@ public class MiniaturesView : GUIView, IMiniaturesView, IPoppedOverView
 
             AddBoardPieceEvent(this, new AddBoardPieceEventArgs(selectedMiniature.AssetID,
                 selectedMiniature.SizeCategory, selectedMiniature.PreferredFormFactor, escaped,
-                faceDown: false, updateLocalOnly: false));
+                invisible: false, locked: false));
         }
     }
 

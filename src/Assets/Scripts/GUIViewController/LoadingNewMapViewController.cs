@@ -11,7 +11,7 @@ public class LoadingNewMapViewController : TorvaTia.IntermediateViewController
     private IViewControllerFactoryTabletop viewControllerFactoryTabletop;
 
     public LoadingNewMapViewController(
-        TorvaTia.IView theView,
+        IView theView,
         IViewControllerFactoryTabletop viewControllerFactory,
         string mapFilename,
         float mapWidthFraction,

@@ -8,7 +8,7 @@ public class LoadingNewMiniatureViewController : TorvaTia.IntermediateViewContro
     private IViewControllerFactoryTabletop viewControllerFactoryTabletop;
 
     public LoadingNewMiniatureViewController(
-        TorvaTia.IView theView,
+        IView theView,
         IViewControllerFactoryTabletop viewControllerFactoryTabletop,
         string filename,
         IStorage storage)

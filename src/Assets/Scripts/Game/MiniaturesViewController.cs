@@ -54,7 +54,7 @@ public class MiniaturesViewController : GUIViewControllerTabletop, IMiniaturesVi
 		editMiniPopoverController = viewControllerFactory.CreateEditMiniInCollectionPopoverViewController(this);
 		editMiniPopoverController.RemoveEvent += OnRemoveMiniature;
 
-		AnalyticsBridge.LogEvent("MiniaturesView");
+		DraleVik.AnalyticsBridge.LogEvent("MiniaturesView");
 	}
 	
 	private void OnAddBoardPiece(object sender, AddBoardPieceEventArgs args)

@@ -24,7 +24,7 @@ public class MiniatureFogOfWarInternal
 
     public void SetMiniatureVisibility(IMiniature mini, bool force, ITabletopController tabletopController, MiniatureFogOfWarState state)    
 	{
-		Vector3 size = MeshFactory.SizeFromSizeCategory(mini.SizeCategory);				
+		float size = MeshFactory.SizeFromSizeCategory(mini.SizeCategory);				
         List<Vector3> positions = MapUtils.SquaresCoveredByMiniature(mini, size);
         bool visible = false;
         foreach (var pos in positions)

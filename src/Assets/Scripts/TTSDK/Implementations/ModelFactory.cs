@@ -153,7 +153,7 @@ public class ModelFactory : IModelFactory {
 
         meshFactory.AddMiniatureCardCollider(miniCard, size);
 
-        miniCard.transform.position = new Vector3(0f, meshFactory.MiniatureBaseThickness, 0f);
+        miniCard.transform.position = new Vector3(0f, (float)meshFactory.MiniatureBaseThickness, 0f);
 
         VisibilityTrackerBehaviour miniCardVisibility = miniCard.AddComponent<VisibilityTrackerBehaviour>();
 
@@ -169,7 +169,7 @@ public class ModelFactory : IModelFactory {
         tokenFace.transform.parent = miniature.transform;
 
         miniBase.transform.localPosition = Vector3.zero;
-        miniCard.transform.localPosition = new Vector3(0f, meshFactory.MiniatureBaseThickness, 0f);
+        miniCard.transform.localPosition = new Vector3(0f, (float)meshFactory.MiniatureBaseThickness, 0f);
         miniCard.transform.localRotation = Quaternion.identity;
         tokenBase.transform.localPosition = Vector3.zero;
         tokenFace.transform.localPosition = Vector3.zero;

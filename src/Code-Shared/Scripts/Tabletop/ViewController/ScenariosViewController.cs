@@ -91,7 +91,7 @@ public class ScenariosViewController : VisualOnlyViewControllerTabletop, IBackVi
                         );
                         nextViewController.StartTransitionInInstant();
                     }
-                    else if (gameAuthority.Current == GameAuthority.eKind.None && !serializableScene.IsGM)
+                    else if (gameAuthority.Current == GameAuthority.eKind.MultiplayerGM && !serializableScene.IsGM)
                     {
                         nextViewController = viewControllerFactoryTabletop.CreateAlertOnTopViewController(
                             this, 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public abstract class MobileServiceTable : IMobileServiceTable
+public abstract class MobileServiceTable : TorvaTia.IMobileServiceTable
 {
     public MobileServiceTable(string tableName, TorvaTia.IMobileServiceClient client, ZalraDor.ILogger logger)
     {

@@ -105,6 +105,10 @@ namespace ZalraDor
 			}
 		}
 
+		public void AddFolder(IThumbnailedItemCollection<T> collection) { this.folders.Add(collection); this.Changed(); }
+
+		public bool TryGetFolder(int index, out IThumbnailedItemCollection<T> collection) { collection = (index >= 0 && index < folders.Count) ? folders[index] : null; return collection != null; }
+
 		/// <summary>
 		/// Adds the item.
 		/// </summary>

@@ -155,7 +155,7 @@ namespace DraleVik
             Vector2 touch1 = values[0];
             Ray ray = Camera.main.ScreenPointToRay(touch1);
             
-            if (this.sceneManager.FogOfWarMode == FogOfWarManager.eMode.Off)
+            if (this.sceneManager.FogOfWarMode == FogOfWarManager.eMode.None)
             {
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit, Mathf.Infinity, (1 << 8)))

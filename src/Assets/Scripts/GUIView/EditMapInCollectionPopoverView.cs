@@ -1,0 +1,5 @@
+using TorvaTia;
+
+public class EditMapInCollectionPopoverView : RemovePopoverView, IEditMapInCollectionPopoverView
+{
+}

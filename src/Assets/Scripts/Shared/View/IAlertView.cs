@@ -1,0 +1,5 @@
+using TorvaTia;
+
+public interface IAlertView : IBackView
+{
+}

@@ -1,0 +1,5 @@
+using TorvaTia;
+
+public interface ILoveView : IBackView
+{
+}

@@ -1,0 +1,5 @@
+public interface IAlertOnTopViewController : IVisualOnlyViewController
+{
+	void OnButton0Pressed();
+	void OnButton1Pressed();
+}

@@ -1,0 +1,4 @@
+public interface IBackViewController : IVisualOnlyViewController
+{
+	void OnBack();
+}

@@ -1,0 +1,6 @@
+namespace TorvaTia
+{
+	public interface IEditMiniInCollectionPopoverViewController : IEditItemInCollectionPopoverViewController
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace TorvaTia
+{
+	public interface IMapsViewController : IViewController, IPoppedOverViewController
+	{
+	}
+}

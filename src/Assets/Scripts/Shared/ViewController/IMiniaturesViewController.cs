@@ -1,0 +1,6 @@
+namespace TorvaTia
+{
+	public interface IMiniaturesViewController : IViewController, IPoppedOverViewController
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace TorvaTia
+{
+	public interface INewMiniatureViewController : IViewController
+	{
+	}
+}

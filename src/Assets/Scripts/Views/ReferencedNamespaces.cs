@@ -1,0 +1,13 @@
+// Namespaces that files of the views name in a `using` but whose types are no longer part of the project
+// (MapsView: LibDrawing; the popover view controllers: VTResources; ErrorView and AccountView:
+// ZensaLin.FishHospitals.IO; AccountViewVisualOnly: ZensaLin.FishHospitals.Controllers; ViewAlertProximalBehaviour
+// and ViewTubsBehaviour: URL). Nothing in them is used; declaring them lets those usings stand as written.
+namespace LibDrawing { }
+namespace URL { }
+namespace VTResources { }
+namespace ZensaLin.FishHospitals.Controllers { }
+namespace ZensaLin.FishHospitals.IO { }
+// ViewFactory: DraleVik.Maps, DraleVik.Miniatures; ScenariosViewController: DraleVik.Session.
+namespace DraleVik.Maps { }
+namespace DraleVik.Miniatures { }
+namespace DraleVik.Session { }

@@ -1,0 +1,7 @@
+namespace TorvaTia
+{
+	public interface IAndroidHelper
+	{
+		void MoveTaskToBack();
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+public interface IAppUserManager
+{
+    void BeginGetInfo(Action onSucceeded, Action<string> onFailed);
+    void Clear();
+}

@@ -1,0 +1,342 @@
+// Stands in for the Unity scene: builds the GameObjects the scene would hold for a root behaviour (MyGUIBehaviour or
+// iOS64BitBugMainBehaviour) and fills the public fields that the scene's inspector would fill, by reflection.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PlayerStandIn
+{
+    public sealed class SceneBuilder
+    {
+        const int MaxDepth = 5;
+
+        // Templates and prefabs: the components the code looks up on their copies (by type name in the game's assembly).
+        static readonly Dictionary<string, string[]> TemplateComponents = new Dictionary<string, string[]>
+        {
+            { "MapTotallingRectTemplate", new[] { "MapTotallingRectBehaviour" } },   // ModelFactory.CreateMapTotallingRect
+            { "MapCombiningRectTemplate", new[] { "MapCombiningRectBehaviour" } },
+            { "MiniaturePrefab", new[] { "MiniatureBehaviour" } },                    // MiniatureReactor: GetComponentInChildren<MiniatureBehaviour>
+            { "LabelTemplate", new[] { "ZalraDor.LabelBehaviour" } },                 // LabelDisplayerBehaviour: GetComponent<LabelBehaviour>
+            { "NotificationTemplate", new[] { "NotificationBehaviour" } },            // NotificationController: GetComponent<NotificationBehaviour>
+            { "ScenariosItemTemplate", new[] { "ZalraDor.ThumbnailListItemWithTextBehaviour" } }, // ThumbnailList: GetComponent<ThumbnailListItemBehaviour>
+        };
+
+        // Prefab assets: not in the scene (kept under an inactive holder, so they get no messages), copied by Instantiate.
+        static readonly HashSet<string> PrefabFields = new HashSet<string> { "MapTotallingRectTemplate", "MapCombiningRectTemplate", "MiniaturePrefab", "LabelTemplate" };
+
+        // Objects that the code finds by name (GameObject.Find) inside a view.
+        static readonly Dictionary<string, string[]> NamedChildren = new Dictionary<string, string[]>
+        {
+            { "ViewAccountBehaviour", new[] { "Account Scroll Container", "Account Scroll Container/Account Scroll Content", "Account Scroll Container/Account Scroll Content/Account Body Sizer", "Logged In As Title" } },
+        };
+
+        // Behaviours that live on the UI canvas although they name no UI component.
+        static readonly HashSet<string> UITypes = new HashSet<string> { "ZalraDor.LabelDisplayerBehaviour" };
+
+        readonly Assembly game;
+        readonly Dictionary<Type, Component> sceneBehaviours = new Dictionary<Type, Component>();
+        readonly List<PhotonView> scenePhotonViews = new List<PhotonView>();
+        GameObject prefabs;
+        GameObject canvas;
+        CanvasScaler scaler;
+        Camera mainCamera;
+        Camera thumbnailCamera;
+
+        public SceneBuilder(Assembly gameAssembly)
+        {
+            game = gameAssembly;
+        }
+
+        public MonoBehaviour Root { get; private set; }
+
+        // The scene of the game: MyGUIBehaviour on "Scripts" (where GUIView finds GUITextures) and what its fields name.
+        public MonoBehaviour BuildMain()
+        {
+            GameObject scripts = new GameObject("Scripts");
+            Root = (MonoBehaviour)scripts.AddComponent(GameType("MyGUIBehaviour"));
+            Type guiTextures = GameType("GUITextures");
+            if (guiTextures != null) scripts.AddComponent(guiTextures);
+            FillRoot(Root);
+            Finish();
+            return Root;
+        }
+
+        // The iOS 64-bit bug scene: iOS64BitBugMainBehaviour and what its fields name.
+        public MonoBehaviour BuildIOS64BitBug()
+        {
+            GameObject scripts = new GameObject("Scripts");
+            Root = (MonoBehaviour)scripts.AddComponent(GameType("iOS64BitBugMainBehaviour"));
+            FillRoot(Root);
+            Finish();
+            return Root;
+        }
+
+        Type GameType(string name)
+        {
+            Type t = game.GetType(name);
+            if (t == null) Debug.LogWarning("Scene: the game has no type " + name);
+            return t;
+        }
+
+        void Finish()
+        {
+            MainCamera();
+            ApplyServiceSettings(SceneBehaviour("AzureMobileServicesBehaviour"));
+            // Scene views get their IDs in the editor: the same in every copy of the game.
+            int id = 1;
+            foreach (PhotonView view in scenePhotonViews)
+                if (view.viewID == 0) view.viewID = id++;
+        }
+
+        // ---- the root's fields: each object the scene holds at the top level ----
+        void FillRoot(MonoBehaviour root)
+        {
+            foreach (FieldInfo field in PublicFields(root.GetType()))
+            {
+                if (field.GetValue(root) != null && !(field.GetValue(root) is UnityEngine.Object && !(UnityEngine.Object)field.GetValue(root))) continue;
+                Type type = field.FieldType;
+                object value = null;
+                if (type == typeof(GUISkin)) value = GUISkins.Make(field.Name);
+                else if (type == typeof(GameObject)) value = TopLevelObject(field.Name);
+                else if (typeof(Component).IsAssignableFrom(type)) value = TopLevelComponent(field.Name, type);
+                if (value != null) field.SetValue(root, value);
+            }
+        }
+
+        GameObject TopLevelObject(string name)
+        {
+            if (PrefabFields.Contains(name)) return Prefab(name);
+            if (name.EndsWith("Template", StringComparison.Ordinal))
+                return UIChild(Canvas(), name);   // a view template on the canvas
+            return new GameObject(name);
+        }
+
+        object TopLevelComponent(string name, Type type)
+        {
+            if (type == typeof(CanvasScaler)) return Scaler();
+            if (typeof(Camera).IsAssignableFrom(type)) return CameraFor(name);
+            if (type == typeof(Transform) || type == typeof(RectTransform)) return TopLevelObject(name).transform;
+            if (type.IsAbstract || type.IsInterface) return null;
+            Component existing;
+            if (sceneBehaviours.TryGetValue(type, out existing)) return existing;
+            GameObject go = IsUI(type) ? UIChild(Canvas(), name) : new GameObject(name);
+            Component c = AddComponent(go, type);
+            sceneBehaviours[type] = c;
+            Fill(c, 1);
+            return c;
+        }
+
+        // ---- nested fields: a child object for each component or object a behaviour names ----
+        void Fill(Component owner, int depth)
+        {
+            if (depth > MaxDepth || owner.GetType().Assembly != game) return;
+            bool ui = owner.transform is RectTransform;
+            Transform parent = owner.transform;
+            List<FieldInfo> fields = PublicFields(owner.GetType());
+            // A view's parts sit in its Container (what the view shows and hides).
+            FieldInfo container = fields.Find(f => f.Name == "Container" && f.FieldType == typeof(GameObject));
+            if (container != null)
+            {
+                fields.Remove(container);
+                fields.Insert(0, container);
+            }
+            foreach (FieldInfo field in fields)
+            {
+                object current = field.GetValue(owner);
+                if (current != null && (!(current is UnityEngine.Object) || (UnityEngine.Object)current)) continue;
+                object value = NestedValue(owner, field, parent, ui, depth);
+                if (value == null) continue;
+                field.SetValue(owner, value);
+                if (field == container) parent = ((GameObject)value).transform;
+            }
+            string[] named;
+            if (NamedChildren.TryGetValue(owner.GetType().Name, out named))
+                foreach (string path in named) NamedChild(parent, path);
+        }
+
+        object NestedValue(Component owner, FieldInfo field, Transform parent, bool ui, int depth)
+        {
+            Type type = field.FieldType;
+            string name = field.Name;
+            if (type == typeof(GameObject))
+            {
+                if (PrefabFields.Contains(name)) return Prefab(name);
+                GameObject go = Child(parent, name, ui);
+                AddTemplateComponents(go, name, depth);
+                return go;
+            }
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                if (PrefabFields.Contains(name)) return Prefab(name).transform;
+                return Child(parent, name, ui || type == typeof(RectTransform)).transform;
+            }
+            if (type == typeof(CanvasScaler)) return Scaler();
+            if (typeof(Camera).IsAssignableFrom(type)) return CameraFor(name);
+            if (type == typeof(Font)) return new Font { name = name };
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
+            Component shared;
+            if (type.Assembly == game && sceneBehaviours.TryGetValue(type, out shared)) return shared;
+            // Mesh parts named <Part>Filter / <Part>Renderer share one child object.
+            string childName = name;
+            if (typeof(MeshFilter).IsAssignableFrom(type) && name.EndsWith("Filter", StringComparison.Ordinal)) childName = name.Substring(0, name.Length - "Filter".Length);
+            if (typeof(Renderer).IsAssignableFrom(type) && name.EndsWith("Renderer", StringComparison.Ordinal)) childName = name.Substring(0, name.Length - "Renderer".Length);
+            Transform existingChild = parent.Find(childName);
+            GameObject child = existingChild != null ? existingChild.gameObject : Child(parent, childName, ui || IsUI(type) || type.Namespace == "UnityEngine.UI");
+            Component c = child.GetComponent(type) ?? AddComponent(child, type);
+            Fill(c, depth + 1);
+            return c;
+        }
+
+        void AddTemplateComponents(GameObject go, string fieldName, int depth)
+        {
+            string[] typeNames;
+            if (!TemplateComponents.TryGetValue(fieldName, out typeNames)) return;
+            foreach (string typeName in typeNames)
+            {
+                Type t = GameType(typeName);
+                if (t == null) continue;
+                if (IsUI(t) && !(go.transform is RectTransform)) go.AddComponent<RectTransform>();
+                Component c = AddComponent(go, t);
+                Fill(c, depth + 1);
+            }
+        }
+
+        GameObject Prefab(string name)
+        {
+            if (prefabs == null)
+            {
+                prefabs = new GameObject("Prefabs (assets, not in the scene)");
+                prefabs.SetActive(false);
+            }
+            Transform found = prefabs.transform.Find(name);
+            if (found != null) return found.gameObject;
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(prefabs.transform, false);
+            AddTemplateComponents(go, name, 1);
+            return go;
+        }
+
+        void NamedChild(Transform parent, string path)
+        {
+            Transform t = parent;
+            foreach (string part in path.Split('/'))
+            {
+                Transform next = t.Find(part);
+                t = next != null ? next : Child(t, part, true).transform;
+            }
+        }
+
+        // ---- building blocks ----
+        Component AddComponent(GameObject go, Type type)
+        {
+            // A Photon.MonoBehaviour finds its PhotonView on its object.
+            Type photonBehaviour = typeof(PhotonView).Assembly.GetType("Photon.MonoBehaviour");
+            if (photonBehaviour != null && photonBehaviour.IsAssignableFrom(type) && go.GetComponent<PhotonView>() == null)
+                AddComponent(go, typeof(PhotonView));
+            Component c = go.AddComponent(type);
+            PhotonView view = c as PhotonView;
+            if (view != null && !InPrefab(go)) scenePhotonViews.Add(view);
+            return c;
+        }
+
+        bool InPrefab(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (prefabs != null && t == prefabs.transform) return true;
+            return false;
+        }
+
+        static GameObject Child(Transform parent, string name, bool ui)
+        {
+            GameObject go = new GameObject(name);
+            if (ui) go.AddComponent<RectTransform>();
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        static GameObject UIChild(GameObject parent, string name)
+        {
+            return Child(parent.transform, name, true);
+        }
+
+        bool IsUI(Type type)
+        {
+            if (UITypes.Contains(type.FullName)) return true;
+            foreach (FieldInfo f in PublicFields(type))
+            {
+                Type ft = f.FieldType;
+                if (ft == typeof(RectTransform) || ft.Namespace == "UnityEngine.UI") return true;
+            }
+            return false;
+        }
+
+        GameObject Canvas()
+        {
+            if (canvas == null)
+            {
+                canvas = new GameObject("Canvas");
+                canvas.AddComponent<RectTransform>();
+                scaler = canvas.AddComponent<CanvasScaler>();
+            }
+            return canvas;
+        }
+
+        CanvasScaler Scaler()
+        {
+            Canvas();
+            return scaler;
+        }
+
+        Camera MainCamera()
+        {
+            if (mainCamera == null)
+            {
+                GameObject go = new GameObject("Main Camera");
+                go.tag = "MainCamera";
+                mainCamera = go.AddComponent<Camera>();
+            }
+            return mainCamera;
+        }
+
+        Camera CameraFor(string fieldName)
+        {
+            if (fieldName.IndexOf("Thumbnail", StringComparison.OrdinalIgnoreCase) < 0) return MainCamera();
+            if (thumbnailCamera == null) thumbnailCamera = new GameObject(fieldName).AddComponent<Camera>();
+            return thumbnailCamera;
+        }
+
+        // Public instance fields, the type's own first, then its bases' down to the engine's types.
+        static List<FieldInfo> PublicFields(Type type)
+        {
+            List<FieldInfo> result = new List<FieldInfo>();
+            for (Type t = type; t != null && t.Assembly != typeof(MonoBehaviour).Assembly && t.Assembly != typeof(PhotonView).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly) result.Add(f);
+            return result;
+        }
+
+        // ---- settings the scene's inspector holds ----
+        // The Azure Mobile Services behaviour's address, application key and sign-in address.
+        static void ApplyServiceSettings(Component amsBehaviour)
+        {
+            if (amsBehaviour == null) return;
+            foreach (FieldInfo f in amsBehaviour.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (f.FieldType != typeof(string)) continue;
+                string n = f.Name.ToLowerInvariant();
+                if (n.Contains("signin") || n.Contains("login")) f.SetValue(amsBehaviour, PlayerSettings.SignInUrl);
+                else if (n.Contains("key")) f.SetValue(amsBehaviour, PlayerSettings.ApplicationKey);
+                else if (n.Contains("url") || n.Contains("uri") || n.Contains("address") || n.Contains("endpoint")) f.SetValue(amsBehaviour, PlayerSettings.ServiceUrl);
+            }
+        }
+
+        public Component SceneBehaviour(string typeName)
+        {
+            foreach (KeyValuePair<Type, Component> e in sceneBehaviours)
+                if (e.Key.Name == typeName || e.Key.FullName == typeName) return e.Value;
+            return null;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for Unity's UnityEngine.RenderTexture: a render target of a given size whose pixels hold what the last Camera.Render cleared them to (nothing is drawn).
+using System;
+
+namespace UnityEngine
+{
+    public class RenderTexture : Texture
+    {
+        int m_Width, m_Height;
+        Color32[] m_Pixels;
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            m_Width = width;
+            m_Height = height;
+            this.depth = depth;
+        }
+
+        public static RenderTexture active { get; set; }
+
+        public override int width { get { return m_Width; } }
+        public override int height { get { return m_Height; } }
+        public int depth { get; set; }
+
+        public bool Create() { EnsureCreated(); return true; }
+        public bool IsCreated() { return m_Pixels != null; }
+        public void Release() { m_Pixels = null; }
+
+        void EnsureCreated()
+        {
+            if (m_Pixels == null) m_Pixels = new Color32[Math.Max(1, m_Width) * Math.Max(1, m_Height)];
+        }
+
+        internal void Clear(Color32 colour)
+        {
+            EnsureCreated();
+            for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = colour;
+        }
+
+        internal Color32 PixelAt(int x, int y)
+        {
+            if (m_Pixels == null || x < 0 || y < 0 || x >= m_Width || y >= m_Height) return new Color32(0, 0, 0, 0);
+            return m_Pixels[y * m_Width + x];
+        }
+    }
+}
