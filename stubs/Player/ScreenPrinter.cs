@@ -78,6 +78,8 @@ namespace PlayerStandIn
             return (s ?? string.Empty).Replace("\n", "\\n");
         }
 
+        static readonly HashSet<string> EngineMessages = new HashSet<string> { "OnGUI", "OnEnable", "OnDisable", "OnDestroy", "OnApplicationFocus", "OnApplicationPause", "OnApplicationQuit", "OnLevelWasLoaded", "OnPhotonSerializeView" };
+
         // The public methods a uGUI button, toggle or input field in the scene calls (On...Pressed / Changed / ...).
         public static string Calls(Type type)
         {
@@ -85,7 +87,7 @@ namespace PlayerStandIn
             foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public))
             {
                 if (m.DeclaringType.Assembly == typeof(MonoBehaviour).Assembly || m.IsSpecialName || m.ReturnType != typeof(void)) continue;
-                if (!m.Name.StartsWith("On", StringComparison.Ordinal)) continue;
+                if (!m.Name.StartsWith("On", StringComparison.Ordinal) || EngineMessages.Contains(m.Name)) continue;
                 ParameterInfo[] ps = m.GetParameters();
                 bool simple = true;
                 List<string> types = new List<string>();

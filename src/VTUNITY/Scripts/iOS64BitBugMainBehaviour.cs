@@ -3,6 +3,7 @@ using DraleVik;
 using TorvaTia;
 using ZalraDor;
 using Bugs;
+using Storage = Bugs.Storage;
 
 public class iOS64BitBugMainBehaviour : MonoBehaviour
 {
@@ -24,34 +25,34 @@ public class iOS64BitBugMainBehaviour : MonoBehaviour
     GuidWrapper guidWrapper;
     AssetCollections<MapAsset> maps;
     MeshFactory meshFactory;
-    MiniatureReactor miniatureReactor;
-    MiniatureFogOfWar miniFogOfWar;
+    Bugs.MiniatureReactor miniatureReactor;
+    Bugs.MiniatureFogOfWar miniFogOfWar;
     ModelFactory modelFactory;
     AssetCollections<PortraitAsset> portraits;
     PhysicsWrapper physicsWrapper = new PhysicsWrapper();
-    Settings settings;
+    Bugs.Settings settings;
     Storage storage;
     TabletopModel tabletop;
     TabletopController tabletopController;
-    TextureAssetSaver textureAssetSaver;
+    Bugs.TextureAssetSaver textureAssetSaver;
 
 	void Start()
     {
         applicationWrapper = new ApplicationWrapper();
         cameraController = new CameraController();
-        gameAuthority = new GameAuthority();
+        gameAuthority = new GameAuthority(new MultiplayerInfo());
         guidWrapper = new GuidWrapper();
         storage = new Storage();
-        textureAssetSaver = new TextureAssetSaver();
+        textureAssetSaver = new Bugs.TextureAssetSaver();
 
         maps = new AssetCollections<MapAsset>(applicationWrapper, guidWrapper, MainThreadTasks, storage, textureAssetSaver);
         portraits = new AssetCollections<PortraitAsset>(applicationWrapper, guidWrapper, MainThreadTasks, storage, textureAssetSaver);
 
         meshFactory = new MeshFactory();
 
-        miniFogOfWar = new MiniatureFogOfWar();
-        miniatureReactor = new MiniatureReactor();
-        settings = new Settings();
+        miniFogOfWar = new Bugs.MiniatureFogOfWar();
+        miniatureReactor = new Bugs.MiniatureReactor();
+        settings = new Bugs.Settings();
 
         modelFactory = new ModelFactory(MapRectsRoot, MapTotallingRectTemplate, MaterialFactory, meshFactory, settings);
 

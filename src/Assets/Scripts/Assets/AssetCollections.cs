@@ -14,6 +14,7 @@ using ZalraDor.Async;
 /// </summary>
 public class AssetCollections<T> : IHttpUseStatus, ITexturedAssetCollections, IAssetCollections<T> where T : AssetBase, new()
 {
+    public enum Section { User, Included }
     const int LoadOldAssetTimerDelayms = 100;
     public event System.Action<object, EventArgs> UserCollectionChanged;
     System.Action<int> onContains;

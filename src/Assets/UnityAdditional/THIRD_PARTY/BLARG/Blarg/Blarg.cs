@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DraleVik;
 using ZalraDor;
+using SerialTaskQueue = DraleVik.SerialTaskQueue;
 
 namespace TorvaTia
 {

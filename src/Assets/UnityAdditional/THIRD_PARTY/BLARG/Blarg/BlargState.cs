@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DraleVik;
 using TorvaTia;
 using ZalraDor;
+using SerialTaskQueue = DraleVik.SerialTaskQueue;
 public class BlargState
 {
     public System.Action<string> OnOperationSucceededString;
