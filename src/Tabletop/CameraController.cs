@@ -34,6 +34,7 @@ public class CameraController : ICameraController, ICameraInfo
     private Vector2 mapOffset;
     private float mapSize;
     private bool renderingIsEnabled;
+    private Camera mainCamera;              // Kept: Camera.main no longer finds it while rendering is disabled.
     #endregion // Variables.
 
     #region Events.
@@ -49,7 +50,7 @@ public class CameraController : ICameraController, ICameraInfo
         renderingIsEnabled = true;
 
         current = new OrbitPose(Vector3.zero, 10f, HomeHeadingDegrees, HomeElevationDegrees);
-        Camera camera = Camera.main;
+        Camera camera = MainCamera;
         if (camera != null)
         {
             current = PoseFromRay(camera.transform.position, camera.transform.rotation * Vector3.forward, camera.transform.rotation * Vector3.up);
@@ -65,13 +66,25 @@ public class CameraController : ICameraController, ICameraInfo
 
     public Vector3 Position { get { return PositionOf(current); } }
 
+    private Camera MainCamera
+    {
+        get
+        {
+            if (mainCamera == null)
+            {
+                mainCamera = Camera.main;
+            }
+            return mainCamera;
+        }
+    }
+
     public bool RenderingIsEnabled
     {
         get { return renderingIsEnabled; }
         set
         {
             renderingIsEnabled = value;
-            Camera camera = Camera.main;
+            Camera camera = MainCamera;
             if (camera != null)
             {
                 camera.enabled = value;
@@ -189,7 +202,7 @@ public class CameraController : ICameraController, ICameraInfo
 
     public Vector3 WorldToScreenPoint(Vector3 worldPosition)
     {
-        return Camera.main.WorldToScreenPoint(worldPosition);
+        return MainCamera.WorldToScreenPoint(worldPosition);
     }
 
     public void ZoomOut(float zoomOut)
@@ -200,7 +213,7 @@ public class CameraController : ICameraController, ICameraInfo
 
     private void Apply()
     {
-        Camera camera = Camera.main;
+        Camera camera = MainCamera;
         if (camera != null)
         {
             camera.transform.position = PositionOf(current);
@@ -216,7 +229,7 @@ public class CameraController : ICameraController, ICameraInfo
     {
         float fieldOfView = DefaultFieldOfViewDegrees;
         float aspect = 1f;
-        Camera camera = Camera.main;
+        Camera camera = MainCamera;
         if (camera != null)
         {
             fieldOfView = camera.fieldOfView;

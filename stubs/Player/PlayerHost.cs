@@ -18,6 +18,7 @@ namespace PlayerStandIn
     {
         // Frames run after the input queue is empty, so the game answers what the input did.
         public static int SettleFrames = 5;
+        public static double SettleSeconds = 0.3;
         // Start-up runs frames until the first screen is up, at most this many (and StartSeconds of real time).
         public static int StartFrameLimit = 3000;
         public static double StartSeconds = 60;
@@ -111,7 +112,7 @@ namespace PlayerStandIn
                 if (frames > 30) Thread.Sleep(2);
             }
             if (!Started) Console.Error.WriteLine("player: the " + Scene + " scene did not finish starting in " + frames + " frames");
-            RunFrames(SettleFrames * 2);
+            Settle();
         }
 
         // ---- running ----
@@ -120,12 +121,18 @@ namespace PlayerStandIn
             for (int i = 0; i < count && !PlayerLoop.QuitRequested; i++) PlayerLoop.RunFrame();
         }
 
-        // Runs frames until the queued input is used up, then a few more.
+        // Runs frames until the queued input is used up, then a few more for at least SettleSeconds of real time
+        // (the views' transitions run on the clock).
         public void Settle()
         {
             int guard = 0;
             while (Input.PendingSteps > 0 && guard++ < 10000 && !PlayerLoop.QuitRequested) PlayerLoop.RunFrame();
-            RunFrames(SettleFrames);
+            Stopwatch watch = Stopwatch.StartNew();
+            for (int i = 0; (i < SettleFrames || watch.Elapsed.TotalSeconds < SettleSeconds) && !PlayerLoop.QuitRequested; i++)
+            {
+                PlayerLoop.RunFrame();
+                if (i >= SettleFrames) Thread.Sleep(10);
+            }
         }
 
         // Runs frames for that much real time (so HTTP answers and the relay's messages come back).
@@ -234,7 +241,7 @@ namespace PlayerStandIn
             switch (verb)
             {
                 case "show":
-                    return ScreenPrinter.Show(Views());
+                    return ScreenPrinter.Show(Views(), Root);
                 case "tap":
                     Need(a, 2, "tap X Y");
                     Input.QueueTap(F(a[0]), F(a[1]));

@@ -55,10 +55,9 @@ namespace PlayerStandIn
         public MonoBehaviour BuildMain()
         {
             GameObject scripts = new GameObject("Scripts");
-            Root = (MonoBehaviour)scripts.AddComponent(GameType("MyGUIBehaviour"));
             Type guiTextures = GameType("GUITextures");
             if (guiTextures != null) scripts.AddComponent(guiTextures);
-            FillRoot(Root);
+            Root = AddRoot(scripts, GameType("MyGUIBehaviour"));
             Finish();
             return Root;
         }
@@ -67,8 +66,7 @@ namespace PlayerStandIn
         public MonoBehaviour BuildIOS64BitBug()
         {
             GameObject scripts = new GameObject("Scripts");
-            Root = (MonoBehaviour)scripts.AddComponent(GameType("iOS64BitBugMainBehaviour"));
-            FillRoot(Root);
+            Root = AddRoot(scripts, GameType("iOS64BitBugMainBehaviour"));
             Finish();
             return Root;
         }
@@ -91,18 +89,22 @@ namespace PlayerStandIn
         }
 
         // ---- the root's fields: each object the scene holds at the top level ----
-        void FillRoot(MonoBehaviour root)
+        // The root behaviour is added last, so the parts it names get their Start first (they are Init-ed in its Start).
+        MonoBehaviour AddRoot(GameObject go, Type rootType)
         {
-            foreach (FieldInfo field in PublicFields(root.GetType()))
+            List<KeyValuePair<FieldInfo, object>> values = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (FieldInfo field in PublicFields(rootType))
             {
-                if (field.GetValue(root) != null && !(field.GetValue(root) is UnityEngine.Object && !(UnityEngine.Object)field.GetValue(root))) continue;
                 Type type = field.FieldType;
                 object value = null;
                 if (type == typeof(GUISkin)) value = GUISkins.Make(field.Name);
                 else if (type == typeof(GameObject)) value = TopLevelObject(field.Name);
                 else if (typeof(Component).IsAssignableFrom(type)) value = TopLevelComponent(field.Name, type);
-                if (value != null) field.SetValue(root, value);
+                if (value != null) values.Add(new KeyValuePair<FieldInfo, object>(field, value));
             }
+            MonoBehaviour root = (MonoBehaviour)go.AddComponent(rootType);
+            foreach (KeyValuePair<FieldInfo, object> v in values) v.Key.SetValue(root, v.Value);
+            return root;
         }
 
         GameObject TopLevelObject(string name)
@@ -135,25 +137,48 @@ namespace PlayerStandIn
             bool ui = owner.transform is RectTransform;
             Transform parent = owner.transform;
             List<FieldInfo> fields = PublicFields(owner.GetType());
-            // A view's parts sit in its Container (what the view shows and hides).
+            // A view's Container (what its transitions show and hide) is the view's own object: the views are inactive
+            // after MyGUIBehaviour.Start, and showing one must make it active again for its coroutines to run.
             FieldInfo container = fields.Find(f => f.Name == "Container" && f.FieldType == typeof(GameObject));
             if (container != null)
             {
                 fields.Remove(container);
-                fields.Insert(0, container);
+                if (container.GetValue(owner) == null) container.SetValue(owner, owner.gameObject);
             }
+            // Groups (toolbars, rows, panels) come next: a part named after a group sits in it (FogOfWarHideToggle in
+            // FogOfWarToolbar, SyncErrorText in SyncErrorRow), so hiding the group hides its parts.
+            List<FieldInfo> groups = fields.FindAll(f => f.FieldType == typeof(GameObject) && GroupStem(f.Name) != null);
+            foreach (FieldInfo g in groups) fields.Remove(g);
+            fields.InsertRange(0, groups);
             foreach (FieldInfo field in fields)
             {
                 object current = field.GetValue(owner);
                 if (current != null && (!(current is UnityEngine.Object) || (UnityEngine.Object)current)) continue;
-                object value = NestedValue(owner, field, parent, ui, depth);
+                Transform at = parent;
+                if (!groups.Contains(field))
+                {
+                    int best = 0;
+                    foreach (FieldInfo g in groups)
+                    {
+                        string stem = GroupStem(g.Name);
+                        GameObject group = g.GetValue(owner) as GameObject;
+                        if (group != null && field.Name.StartsWith(stem, StringComparison.Ordinal) && stem.Length > best) { best = stem.Length; at = group.transform; }
+                    }
+                }
+                object value = NestedValue(owner, field, at, ui, depth);
                 if (value == null) continue;
                 field.SetValue(owner, value);
-                if (field == container) parent = ((GameObject)value).transform;
             }
             string[] named;
             if (NamedChildren.TryGetValue(owner.GetType().Name, out named))
                 foreach (string path in named) NamedChild(parent, path);
+        }
+
+        static string GroupStem(string name)
+        {
+            foreach (string suffix in new[] { "Toolbar", "Row", "Panel" })
+                if (name.Length > suffix.Length && name.EndsWith(suffix, StringComparison.Ordinal)) return name.Substring(0, name.Length - suffix.Length);
+            return null;
         }
 
         object NestedValue(Component owner, FieldInfo field, Transform parent, bool ui, int depth)
@@ -279,6 +304,9 @@ namespace PlayerStandIn
                 canvas = new GameObject("Canvas");
                 canvas.AddComponent<RectTransform>();
                 scaler = canvas.AddComponent<CanvasScaler>();
+                // The canvas's scale setter picks the GUI skin and the UI scale for the screen (GUISpec.OnGUI).
+                Type scaleSetter = game.GetType("UIScaleSetterBehaviour");
+                if (scaleSetter != null) Fill(AddComponent(canvas, scaleSetter), 1);
             }
             return canvas;
         }

@@ -12,24 +12,83 @@ namespace PlayerStandIn
 {
     public static class ScreenPrinter
     {
-        public static string Show(IList<KeyValuePair<string, MonoBehaviour>> views)
+        public static string Show(IList<KeyValuePair<string, MonoBehaviour>> views, object root)
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("screen " + Screen.width + "x" + Screen.height + ", frame " + Time.frameCount);
+            PrintTabletop(sb, root);
             foreach (KeyValuePair<string, MonoBehaviour> view in views)
             {
                 MonoBehaviour behaviour = view.Value;
                 if (!behaviour || !behaviour.gameObject.activeInHierarchy) continue;
                 sb.AppendLine("view " + view.Key + " (" + behaviour.GetType().Name + ")");
                 PrintTree(sb, behaviour.transform, "  ");
-                string calls = Calls(behaviour.GetType());
-                if (calls.Length > 0) sb.AppendLine("  calls: " + calls);
+                // The view's buttons and toggles: the methods they call (call VIEW.METHOD [ARGS]).
+                string line = "  buttons:";
+                foreach (string call in Calls(behaviour.GetType()).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (line.Length + call.Length > 110) { sb.AppendLine(line); line = "  buttons:"; }
+                    line += " " + call;
+                }
+                if (line != "  buttons:") sb.AppendLine(line);
             }
             IReadOnlyList<GUIControlRecord> controls = GUI.RecordedControls;
             sb.AppendLine("imgui (" + controls.Count + " controls)");
             foreach (GUIControlRecord c in controls)
-                sb.AppendLine("  " + c);
+                sb.AppendLine("  " + c.Kind + " (" + Number(c.Rect.x) + ", " + Number(c.Rect.y) + ", " + Number(c.Rect.width) + ", " + Number(c.Rect.height) + ") \"" + GUIStyleText(c.Text) + "\""
+                    + (c.Kind == "Toggle" ? (c.Value ? " [on]" : " [off]") : string.Empty) + (c.Focused ? " [focused]" : string.Empty));
             return sb.ToString();
+        }
+
+        // The 3D table the camera shows: the map and the miniatures of the game's TabletopModel.
+        static void PrintTabletop(StringBuilder sb, object root)
+        {
+            object model = FindObject(root, "TabletopModel", 4, new HashSet<object>(ReferenceEqualityComparer.Instance));
+            if (model == null) return;
+            object args = Get(model, "MapArgs");
+            string mapName = args != null ? Convert.ToString(Get(args, "EscapedName") ?? Get(args, "Name")) : null;
+            sb.AppendLine("tabletop map \"" + mapName + "\"" + (args != null ? " (asset " + Get(args, "AssetID") + ", size " + Get(args, "Size") + ")" : string.Empty));
+            System.Collections.IEnumerable minis = Get(model, "Miniatures") as System.Collections.IEnumerable;
+            if (minis == null) return;
+            List<string> lines = new List<string>();
+            foreach (object mini in minis)
+            {
+                string line = "  miniature \"" + Get(mini, "EscapedLabelText") + "\" at " + Get(mini, "Position") + ", size " + Get(mini, "SizeCategory");
+                if (true.Equals(Get(mini, "Invisible"))) line += " [invisible]";
+                if (true.Equals(Get(mini, "Locked"))) line += " [locked]";
+                lines.Add(line);
+            }
+            sb.AppendLine("  " + lines.Count + " miniatures");
+            foreach (string line in lines) sb.AppendLine(line);
+        }
+
+        static object Get(object o, string property)
+        {
+            PropertyInfo p = o.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public);
+            if (p == null) return null;
+            try { return p.GetValue(o, null); }
+            catch (TargetInvocationException) { return null; }
+        }
+
+        // The first object of the named type reachable through the fields of o (breadth first, up to depth).
+        static object FindObject(object o, string typeName, int depth, HashSet<object> seen)
+        {
+            List<object> level = new List<object> { o };
+            for (int d = 0; d <= depth && level.Count > 0; d++)
+            {
+                List<object> next = new List<object>();
+                foreach (object item in level)
+                {
+                    if (item == null || !seen.Add(item)) continue;
+                    if (item.GetType().Name == typeName) return item;
+                    if (item is string || item.GetType().IsPrimitive || item is UnityEngine.Object && d > 0) continue;
+                    for (Type t = item.GetType(); t != null && t.Assembly == o.GetType().Assembly; t = t.BaseType)
+                        foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            if (!f.FieldType.IsValueType) next.Add(f.GetValue(item));
+                }
+                level = next;
+            }
+            return null;
         }
 
         static void PrintTree(StringBuilder sb, Transform t, string indent)
@@ -73,9 +132,22 @@ namespace PlayerStandIn
             return go.name + ": " + string.Join(", ", parts);
         }
 
+        static string Number(float f)
+        {
+            return Math.Round(f, 1).ToString(CultureInfo.InvariantCulture);
+        }
+
+        // Line breaks as \n, and the icon font's private-use glyphs as \uXXXX.
         static string GUIStyleText(string s)
         {
-            return (s ?? string.Empty).Replace("\n", "\\n");
+            StringBuilder sb = new StringBuilder();
+            foreach (char ch in s ?? string.Empty)
+            {
+                if (ch == '\n') sb.Append("\\n");
+                else if (ch >= '\uE000' && ch <= '\uF8FF' || char.IsControl(ch)) sb.Append("\\u" + ((int)ch).ToString("X4"));
+                else sb.Append(ch);
+            }
+            return sb.ToString();
         }
 
         static readonly HashSet<string> EngineMessages = new HashSet<string> { "OnGUI", "OnEnable", "OnDisable", "OnDestroy", "OnApplicationFocus", "OnApplicationPause", "OnApplicationQuit", "OnLevelWasLoaded", "OnPhotonSerializeView" };
