@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Places miniatures on this tabletop and, in a game, on the other players' tabletops through RPCs that carry the
 /// photon view ID the miniature was given, so that it is the same miniature everywhere. Removes and locks likewise.
+/// Spawns and removes are buffered, so that players who join later get the miniatures on the table.
 /// </summary>
 public class SpawnerBehaviour : MyQueuedRPCsPhotonView, ISpawner {
 	private const string RPCNameLockOnNetwork = "LockOnNetwork";
@@ -70,7 +71,7 @@ public class SpawnerBehaviour : MyQueuedRPCsPhotonView, ISpawner {
 		int photonViewID = mini.PhotonViewID;
 		Remove(photonViewID);
 		if (multiplayer.IsInGame) {
-			this.EnqueueRPC(RPCNameRemoveOnNetwork, PhotonTargets.Others, new object[] {photonViewID});
+			this.EnqueueRPC(RPCNameRemoveOnNetwork, PhotonTargets.OthersBuffered, new object[] {photonViewID});
 		}
 	}
 	
@@ -94,7 +95,7 @@ public class SpawnerBehaviour : MyQueuedRPCsPhotonView, ISpawner {
 	public void SpawnMiniature(Vector3 position, Quaternion rotation, int photonID, Guid assetID, int size, string escapedName, bool invisible, bool locked) {
 		Spawn(position, rotation, photonID, assetID, size, escapedName, invisible, locked);
 		if (multiplayer.IsInGame) {
-			this.EnqueueRPC(RPCNameSpawnOnNetwork, PhotonTargets.Others, new object[] {position, rotation, photonID, assetID.ToString(), size, escapedName, invisible, locked});
+			this.EnqueueRPC(RPCNameSpawnOnNetwork, PhotonTargets.OthersBuffered, new object[] {position, rotation, photonID, assetID.ToString(), size, escapedName, invisible, locked});
 		}
 	}
 	

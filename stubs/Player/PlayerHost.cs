@@ -66,6 +66,7 @@ namespace PlayerStandIn
         // Clears the engine's and the stand-ins' static state (objects, time, input, prefs cache, billing).
         public static void ResetEngine()
         {
+            PhotonNetwork.Disconnect();
             PlayerLoop.Reset();
             Unibiller.StandInReset();
         }
@@ -249,6 +250,13 @@ namespace PlayerStandIn
                     return string.Empty;
                 case "click":
                     return Click(rest);
+                case "hold":
+                    Need(a, 3, "hold X Y SECONDS");
+                    Input.QueueButton(0, true, F(a[0]), F(a[1]));
+                    for (int i = 0; i < F(a[2]) / PlayerLoop.FrameSeconds; i++) Input.QueueIdle();
+                    Input.QueueButton(0, false, F(a[0]), F(a[1]));
+                    Settle();
+                    return string.Empty;
                 case "drag":
                 case "rdrag":
                     Need(a, 4, verb + " X1 Y1 X2 Y2");
@@ -290,7 +298,7 @@ namespace PlayerStandIn
                     Quit();
                     return string.Empty;
                 default:
-                    return "error: unknown command '" + verb + "' (show, tap, click, call, set, type, drag, rdrag, scroll, key, photo, frames, wait, quit)\n";
+                    return "error: unknown command '" + verb + "' (show, tap, hold, click, call, set, type, drag, rdrag, scroll, key, photo, frames, wait, quit)\n";
             }
         }
 

@@ -20,7 +20,7 @@ namespace PlayerStandIn
                 }
             }
             PlayerHost host = PlayerHost.Start(scene);
-            Console.WriteLine("player: " + host.Scene + " scene started; commands: show, tap X Y, click TEXT, call VIEW.METHOD [ARGS], set VIEW.FIELD VALUE, type TEXT, drag/rdrag X1 Y1 X2 Y2, scroll D, key NAME, photo FILE, frames N, wait SECONDS, quit");
+            Console.WriteLine("player: " + host.Scene + " scene started; commands: show, tap X Y, hold X Y SECONDS, click TEXT, call VIEW.METHOD [ARGS], set VIEW.FIELD VALUE, type TEXT, drag/rdrag X1 Y1 X2 Y2, scroll D, key NAME, photo FILE, frames N, wait SECONDS, quit");
             string line;
             while (!host.Quitted && (line = Console.ReadLine()) != null)
             {

@@ -102,6 +102,8 @@ namespace PlayerStandIn
                 else if (typeof(Component).IsAssignableFrom(type)) value = TopLevelComponent(field.Name, type);
                 if (value != null) values.Add(new KeyValuePair<FieldInfo, object>(field, value));
             }
+            // The parts' own fields are filled once all parts exist, so a part that names another gets that one.
+            foreach (Component part in new List<Component>(sceneBehaviours.Values)) Fill(part, 1);
             MonoBehaviour root = (MonoBehaviour)go.AddComponent(rootType);
             foreach (KeyValuePair<FieldInfo, object> v in values) v.Key.SetValue(root, v.Value);
             return root;
@@ -126,7 +128,6 @@ namespace PlayerStandIn
             GameObject go = IsUI(type) ? UIChild(Canvas(), name) : new GameObject(name);
             Component c = AddComponent(go, type);
             sceneBehaviours[type] = c;
-            Fill(c, 1);
             return c;
         }
 
@@ -172,6 +173,84 @@ namespace PlayerStandIn
             string[] named;
             if (NamedChildren.TryGetValue(owner.GetType().Name, out named))
                 foreach (string path in named) NamedChild(parent, path);
+            WireControls(owner, fields);
+        }
+
+        // ---- the scene's event wiring (persistent listeners set in the inspector) ----
+        // Each Toggle, InputField and Button a behaviour names calls the behaviour's method named after it
+        // (ShowGridToggle -> OnToggleShowGridChanged(bool), MiniEditToolbarNameInput -> OnMiniEditNameChanged(string)).
+        static readonly HashSet<string> NoiseWords = new HashSet<string> { "On", "Toggle", "Changed", "Pressed", "Clicked", "Button", "Input", "Field", "Toolbar", "Text" };
+
+        void WireControls(Component owner, List<FieldInfo> fields)
+        {
+            foreach (FieldInfo field in fields)
+            {
+                object control = field.GetValue(owner);
+                Toggle toggle = control as Toggle;
+                InputField input = control as InputField;
+                Button button = control as Button;
+                if (toggle == null && input == null && button == null) continue;
+                Type argType = toggle != null ? typeof(bool) : input != null ? typeof(string) : null;
+                MethodInfo method = MatchingMethod(owner.GetType(), field.Name, argType);
+                if (method == null) continue;
+                if (toggle != null) toggle.onValueChanged.AddListener(v => Invoke(owner, method, v));
+                else if (input != null) input.onEndEdit.AddListener(v => Invoke(owner, method, v));
+                else button.onClick.AddListener(() => Invoke(owner, method, null));
+            }
+        }
+
+        static void Invoke(Component owner, MethodInfo method, object arg)
+        {
+            try
+            {
+                method.Invoke(owner, arg == null ? null : new[] { arg });
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+            }
+        }
+
+        static MethodInfo MatchingMethod(Type type, string fieldName, Type argType)
+        {
+            List<string> wanted = Words(fieldName);
+            MethodInfo best = null;
+            int bestScore = 0;
+            bool tie = false;
+            foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (!m.Name.StartsWith("On", StringComparison.Ordinal) || m.ReturnType != typeof(void)) continue;
+                if (argType == null ? ps.Length != 0 : ps.Length != 1 || ps[0].ParameterType != argType) continue;
+                int score = 0;
+                List<string> words = Words(m.Name);
+                foreach (string w in wanted)
+                    if (words.Exists(x => SameWord(x, w))) score++;
+                if (score > bestScore) { best = m; bestScore = score; tie = false; }
+                else if (score == bestScore && score > 0) tie = true;
+            }
+            return tie ? null : best;
+        }
+
+        static bool SameWord(string a, string b)
+        {
+            if (string.Equals(a, b, StringComparison.OrdinalIgnoreCase)) return true;
+            string shorter = a.Length < b.Length ? a : b, longer = a.Length < b.Length ? b : a;
+            return longer.Length - shorter.Length == 1 && longer.StartsWith(shorter, StringComparison.OrdinalIgnoreCase);
+        }
+
+        static List<string> Words(string name)
+        {
+            List<string> words = new List<string>();
+            int start = 0;
+            for (int i = 1; i <= name.Length; i++)
+                if (i == name.Length || char.IsUpper(name[i]) && !char.IsUpper(name[i - 1]))
+                {
+                    string w = name.Substring(start, i - start);
+                    if (!NoiseWords.Contains(w)) words.Add(w);
+                    start = i;
+                }
+            return words;
         }
 
         static string GroupStem(string name)
@@ -261,6 +340,9 @@ namespace PlayerStandIn
             if (photonBehaviour != null && photonBehaviour.IsAssignableFrom(type) && go.GetComponent<PhotonView>() == null)
                 AddComponent(go, typeof(PhotonView));
             Component c = go.AddComponent(type);
+            // Its PhotonView observes it when it sends its state (OnPhotonSerializeView), as the prefab's inspector sets.
+            if (photonBehaviour != null && photonBehaviour.IsAssignableFrom(type) && type.GetMethod("OnPhotonSerializeView") != null)
+                go.GetComponent<PhotonView>().observed = c;
             PhotonView view = c as PhotonView;
             if (view != null && !InPrefab(go)) scenePhotonViews.Add(view);
             return c;

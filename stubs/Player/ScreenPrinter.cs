@@ -46,20 +46,39 @@ namespace PlayerStandIn
             object model = FindObject(root, "TabletopModel", 4, new HashSet<object>(ReferenceEqualityComparer.Instance));
             if (model == null) return;
             object args = Get(model, "MapArgs");
-            string mapName = args != null ? Convert.ToString(Get(args, "EscapedName") ?? Get(args, "Name")) : null;
+            string mapName = args != null ? Uri.UnescapeDataString(Convert.ToString(Get(args, "EscapedName") ?? Get(args, "Name"))) : null;
             sb.AppendLine("tabletop map \"" + mapName + "\"" + (args != null ? " (asset " + Get(args, "AssetID") + ", size " + Get(args, "Size") + ")" : string.Empty));
+            object fog = Get(model, "FogOfWarTree");
+            object regions = fog != null ? Get(fog, "VisibleRegions") : null;
+            if (regions != null)
+                sb.AppendLine("  fog of war: " + (true.Equals(Get(fog, "AllHidden")) ? "all hidden" : Count(regions, "Areas") + " areas and " + Count(regions, "Positions") + " squares visible"));
             System.Collections.IEnumerable minis = Get(model, "Miniatures") as System.Collections.IEnumerable;
             if (minis == null) return;
             List<string> lines = new List<string>();
             foreach (object mini in minis)
             {
-                string line = "  miniature \"" + Get(mini, "EscapedLabelText") + "\" at " + Get(mini, "Position") + ", size " + Get(mini, "SizeCategory");
+                string line = "  " + TapAt(Get(mini, "Position")) + "miniature \"" + Uri.UnescapeDataString(Convert.ToString(Get(mini, "EscapedLabelText"))) + "\" at " + Get(mini, "Position") + ", size " + Get(mini, "SizeCategory");
                 if (true.Equals(Get(mini, "Invisible"))) line += " [invisible]";
                 if (true.Equals(Get(mini, "Locked"))) line += " [locked]";
                 lines.Add(line);
             }
             sb.AppendLine("  " + lines.Count + " miniatures");
             foreach (string line in lines) sb.AppendLine(line);
+        }
+
+        // "tap X Y: " with the screen point (Player coordinates, top-left origin) where the main camera shows a table point.
+        static string TapAt(object world)
+        {
+            if (!(world is Vector3) || Camera.main == null) return string.Empty;
+            Vector3 p = Camera.main.WorldToScreenPoint((Vector3)world);
+            if (p.z <= 0f) return "behind the camera: ";
+            return "tap " + Math.Round(p.x).ToString(CultureInfo.InvariantCulture) + " " + Math.Round(Screen.height - p.y).ToString(CultureInfo.InvariantCulture) + ": ";
+        }
+
+        static int Count(object o, string field)
+        {
+            System.Collections.ICollection list = o.GetType().GetField(field)?.GetValue(o) as System.Collections.ICollection;
+            return list != null ? list.Count : 0;
         }
 
         static object Get(object o, string property)

@@ -23,6 +23,8 @@ namespace ServerStandIn
         const byte OpWelcome = 101, OpRoomList = 102, OpJoinedLobby = 103, OpJoined = 104, OpCreateFailed = 105,
             OpJoinFailed = 106, OpPlayerJoined = 107, OpPlayerLeft = 108, OpRoomProps = 109, OpPlayerProps = 110,
             OpRpcFrom = 111, OpSerializeFrom = 112, OpLeft = 113;
+        // OpRpc's target actor of a buffered RPC (to all others, and kept for later joiners).
+        const int RpcBufferedForOthers = -1;
         const int MaxFrame = 64 * 1024 * 1024;
 
         class Peer
@@ -44,6 +46,9 @@ namespace ServerStandIn
             public int Master;
             public Dictionary<string, byte[]> Properties = new Dictionary<string, byte[]>();
             public List<Peer> Peers = new List<Peer>();
+            // Buffered RPCs (PUN's AllBuffered / OthersBuffered): sender actor and payload, sent in order to each player
+            // who joins later; a player's buffered RPCs go when that player leaves (PUN's CleanupCacheOnLeave).
+            public List<KeyValuePair<int, byte[]>> BufferedRpcs = new List<KeyValuePair<int, byte[]>>();
         }
 
         readonly int requestedPort;
@@ -239,6 +244,10 @@ namespace ServerStandIn
                                 WriteProperties(w, member.Properties);
                             }
                         });
+                        foreach (KeyValuePair<int, byte[]> buffered in room.BufferedRpcs)
+                        {
+                            Send(peer, OpRpcFrom, (w) => { w.Write(buffered.Key); w.Write(buffered.Value.Length); w.Write(buffered.Value); });
+                        }
                         foreach (Peer other in room.Peers)
                         {
                             if (other != peer)
@@ -296,9 +305,13 @@ namespace ServerStandIn
                         byte[] payload = r.ReadBytes(r.ReadInt32());
                         RelayRoom room = peer.Room;
                         if (room == null) { break; }
+                        if (targetActor == RpcBufferedForOthers)
+                        {
+                            room.BufferedRpcs.Add(new KeyValuePair<int, byte[]>(peer.Actor, payload));
+                        }
                         foreach (Peer other in room.Peers)
                         {
-                            if (other != peer && (targetActor == 0 || other.Actor == targetActor))
+                            if (other != peer && (targetActor <= 0 || other.Actor == targetActor))
                             {
                                 Send(other, OpRpcFrom, (w) => { w.Write(peer.Actor); w.Write(payload.Length); w.Write(payload); });
                             }
@@ -334,6 +347,7 @@ namespace ServerStandIn
             peer.Room = null;
             int leftActor = peer.Actor;
             peer.Actor = 0;
+            room.BufferedRpcs.RemoveAll((b) => b.Key == leftActor);
             if (room.Peers.Count == 0)
             {
                 rooms.Remove(room.Name);

@@ -1,5 +1,6 @@
 // Stand-in for PUN's PhotonHandler (the component on the hidden "PhotonMono" GameObject): each frame on the main
-// thread it dispatches what the relay sent and runs OnPhotonSerializeView of the observed views at sendRateOnSerialize.
+// thread it dispatches what the relay sent and runs OnPhotonSerializeView of the observed views at sendRateOnSerialize;
+// quitting disconnects.
 using UnityEngine;
 
 internal sealed class PhotonHandler : UnityEngine.MonoBehaviour
@@ -10,6 +11,12 @@ internal sealed class PhotonHandler : UnityEngine.MonoBehaviour
     {
         PhotonNetwork.DispatchIncoming();
         PhotonNetwork.RunViewUpdate();
+    }
+
+    // As PUN: quitting the application disconnects.
+    void OnApplicationQuit()
+    {
+        PhotonNetwork.Disconnect();
     }
 
     void OnDestroy()

@@ -305,12 +305,12 @@ public static class PhotonNetwork
         {
             case PhotonTargets.All:
             case PhotonTargets.AllBuffered:
-                SendRpc(view, methodName, 0, parameters);
+                SendRpc(view, methodName, target == PhotonTargets.AllBuffered ? PhotonOp.BufferedForOthers : 0, parameters);
                 ExecuteRpc(localPlayer, view.viewID, methodName, Now(), parameters);
                 break;
             case PhotonTargets.Others:
             case PhotonTargets.OthersBuffered:
-                SendRpc(view, methodName, 0, parameters);
+                SendRpc(view, methodName, target == PhotonTargets.OthersBuffered ? PhotonOp.BufferedForOthers : 0, parameters);
                 break;
             case PhotonTargets.MasterClient:
                 if (isMasterClient)

@@ -22,7 +22,8 @@ internal static class PhotonOp
     public const byte LeaveRoom = 5;        //
     public const byte SetRoomProps = 6;     // props
     public const byte SetPlayerProps = 7;   // int actor, props
-    public const byte Rpc = 8;              // int targetActor (0 = all others), int length, bytes
+    public const byte Rpc = 8;              // int targetActor (0 = all others, -1 = all others and later joiners), int length, bytes
+    public const int BufferedForOthers = -1; // Rpc's targetActor of a buffered RPC: the relay keeps it for players who join later
     public const byte Serialize = 9;        // int length, bytes (to all others)
 
     // Relay -> client.

@@ -472,6 +472,10 @@ namespace UnityEngine
             Application.ResetState();
             PlayerPrefs.ResetState();
             SystemInfo.ResetState();
+            GUIFrame.Reset();
+            Device.ResetState();
+            Resources.ResetState();
+            RenderTexture.active = null;
         }
     }
 }
