@@ -1,15 +1,20 @@
 namespace ZalraDor
 {
-    public class PhotonNetworkWrapper
-        : IPhotonNetworkWrapper
+public class PhotonNetworkWrapper
+    : TorvaTia.IPhotonNetworkWrapper, IPhotonNetworkWrapper
+{
+    public PhotonNetworkWrapper()
     {
-        public PhotonNetworkWrapper()
-        {
-        }
-
-        public int AllocateViewID()
-        {
-            return PhotonNetwork.AllocateViewID();
-        }
     }
+
+    public Room room
+    {
+        get { return PhotonNetwork.room; }
+    }
+
+    public int AllocateViewID()
+    {
+        return PhotonNetwork.AllocateViewID();
+    }
+}
 }
