@@ -197,17 +197,6 @@ public static class Unibiller
 		}
 	}
 
-	public static void restoreTransactions()
-	{
-		Answer(() =>
-		{
-			if (onTransactionsRestored != null)
-			{
-				onTransactionsRestored(true);
-			}
-		});
-	}
-
 	public static void clearTransactions()
 	{
 		lock (sync)

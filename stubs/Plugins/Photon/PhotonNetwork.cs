@@ -22,14 +22,12 @@ public static class PhotonNetwork
     static int generation;
     static string gameVersion = string.Empty;
     static PhotonHandler handler;
-    static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, string.Empty);
+    static readonly PhotonPlayer localPlayer = new PhotonPlayer(-1, string.Empty);
     static readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     static PhotonPlayer[] playerListCopy = new PhotonPlayer[0];
-    static PhotonPlayer[] otherPlayersCopy = new PhotonPlayer[0];
     static PhotonPlayer master;
     static Room currentRoom;
     static RoomInfo[] roomList = new RoomInfo[0];
-    static bool inLobby;
     static int lastUsedViewSubId;
     static readonly HashSet<int> manuallyAllocatedViewIds = new HashSet<int>();
     static int sendRateValue = 20;
@@ -51,20 +49,6 @@ public static class PhotonNetwork
         get { return state; }
     }
 
-    public static bool connected
-    {
-        get
-        {
-            return connection != null && state != PeerState.Connecting && state != PeerState.Disconnecting &&
-                state != PeerState.Disconnected && state != PeerState.PeerCreated;
-        }
-    }
-
-    public static bool insideLobby
-    {
-        get { return inLobby; }
-    }
-
     public static Room room
     {
         get { return currentRoom; }
@@ -73,11 +57,6 @@ public static class PhotonNetwork
     public static PhotonPlayer player
     {
         get { return localPlayer; }
-    }
-
-    public static PhotonPlayer masterClient
-    {
-        get { return master; }
     }
 
     public static bool isMasterClient
@@ -89,11 +68,6 @@ public static class PhotonNetwork
     public static PhotonPlayer[] playerList
     {
         get { return playerListCopy; }
-    }
-
-    public static PhotonPlayer[] otherPlayers
-    {
-        get { return otherPlayersCopy; }
     }
 
     public static int sendRate
@@ -168,7 +142,6 @@ public static class PhotonNetwork
             conn.Close();
         }
         LeftRoomCleanup();
-        inLobby = false;
         state = PeerState.Disconnected;
         Enqueue(gen, () => SendMonoMessage("OnDisconnectedFromPhoton"));
     }
@@ -197,7 +170,6 @@ public static class PhotonNetwork
     {
         connection = null;
         LeftRoomCleanup();
-        inLobby = false;
         state = PeerState.Disconnected;
         SendMonoMessage("OnConnectionFail", cause);
         SendMonoMessage("OnDisconnectedFromPhoton");
@@ -582,7 +554,6 @@ public static class PhotonNetwork
                     }
                     break;
                 case PhotonOp.JoinedLobby:
-                    inLobby = true;
                     state = PeerState.JoinedLobby;
                     SendMonoMessage("OnJoinedLobby");
                     break;
@@ -618,7 +589,7 @@ public static class PhotonNetwork
                             }
                             else
                             {
-                                PhotonPlayer other = new PhotonPlayer(false, id, name);
+                                PhotonPlayer other = new PhotonPlayer(id, name);
                                 MergeStringKeys(other.customProperties, props);
                                 players.Add(other);
                             }
@@ -631,7 +602,6 @@ public static class PhotonNetwork
                         master = PhotonPlayer.Find(masterId);
                         currentRoom = new Room(roomName, maxPlayers, roomProperties);
                         lastSerialized.Clear();
-                        inLobby = false;
                         state = PeerState.Joined;
                         if (created)
                         {
@@ -642,7 +612,7 @@ public static class PhotonNetwork
                     break;
                 case PhotonOp.PlayerJoined:
                     {
-                        PhotonPlayer newPlayer = new PhotonPlayer(false, r.ReadInt32(), r.ReadString());
+                        PhotonPlayer newPlayer = new PhotonPlayer(r.ReadInt32(), r.ReadString());
                         MergeStringKeys(newPlayer.customProperties, PhotonCodec.ReadProperties(r));
                         players.Remove(newPlayer);
                         players.Add(newPlayer);
@@ -747,15 +717,6 @@ public static class PhotonNetwork
     static void RebuildPlayerList()
     {
         playerListCopy = players.ToArray();
-        List<PhotonPlayer> others = new List<PhotonPlayer>();
-        foreach (PhotonPlayer p in players)
-        {
-            if (!p.isLocal)
-            {
-                others.Add(p);
-            }
-        }
-        otherPlayersCopy = others.ToArray();
     }
     #endregion
 

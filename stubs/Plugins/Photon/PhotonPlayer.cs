@@ -8,12 +8,10 @@ public class PhotonPlayer
     private int actorID;
     private readonly Hashtable properties = new Hashtable();
 
-    public readonly bool isLocal;
     public string name;
 
-    internal PhotonPlayer(bool isLocal, int actorID, string name)
+    internal PhotonPlayer(int actorID, string name)
     {
-        this.isLocal = isLocal;
         this.actorID = actorID;
         this.name = name;
     }
@@ -21,11 +19,6 @@ public class PhotonPlayer
     public int ID
     {
         get { return actorID; }
-    }
-
-    public bool isMasterClient
-    {
-        get { return PhotonNetwork.masterClient == this; }
     }
 
     public Hashtable customProperties

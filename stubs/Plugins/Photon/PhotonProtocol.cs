@@ -141,7 +141,7 @@ internal static class PhotonCodec
                 {
                     int id = r.ReadInt32();
                     PhotonPlayer player = PhotonPlayer.Find(id);
-                    return player != null ? player : new PhotonPlayer(false, id, string.Empty);
+                    return player != null ? player : new PhotonPlayer(id, string.Empty);
                 }
             case THashtable:
                 {

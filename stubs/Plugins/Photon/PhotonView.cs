@@ -16,7 +16,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
         set { viewIdField = value; }
     }
 
-    public int ownerId
+    internal int ownerId
     {
         get { return viewIdField / PhotonNetwork.MAX_VIEW_IDS; }
     }

@@ -29,12 +29,6 @@ public class RoomInfo
         get { return playerCountField; }
     }
 
-    // 0: no limit.
-    public int maxPlayers
-    {
-        get { return maxPlayersField; }
-    }
-
     public Hashtable customProperties
     {
         get { return customPropertiesField; }
@@ -50,11 +44,6 @@ public class Room : RoomInfo
 {
     internal Room(string name, int maxPlayers, Hashtable properties) : base(name, 0, maxPlayers, properties)
     {
-    }
-
-    public new int playerCount
-    {
-        get { return PhotonNetwork.room == this ? PhotonNetwork.playerList.Length : 0; }
     }
 
     // Merges the string keys into the room's properties (a null value removes its key) and sends them to the relay,

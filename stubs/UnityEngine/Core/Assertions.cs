@@ -1,11 +1,7 @@
-// Stand-in for Unity's UnityEngine.Assertions namespace (imported by src; Assert.IsTrue logs a failed assertion as Unity does).
+// Stand-in for Unity's UnityEngine.Assertions namespace (imported by src, which calls none of its members).
 namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition)
-        {
-            if (!condition) Debug.LogError("Assertion failed. Value was False");
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction.
+// Stand-in for Unity's UnityEngine.YieldInstruction, Coroutine, WaitForEndOfFrame, CustomYieldInstruction.
 using System.Collections;
 
 namespace UnityEngine
@@ -11,12 +11,10 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal bool m_Done;
         // What the coroutine waits on after its last step.
         internal object m_Waiting;
         internal int m_WaitFrame;
-        internal float m_ResumeTime;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -25,17 +23,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 

@@ -9,17 +9,9 @@ namespace UnityEngine
         [ThreadStatic] static bool s_InCallback;
         static readonly object s_Lock = new object();
 
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void Log(object message, Object context) { Write(message, LogType.Log); }
-        public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log); }
         public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
-        public static void LogError(object message, Object context) { Write(message, LogType.Error); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error); }
 
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
@@ -29,15 +21,6 @@ namespace UnityEngine
             Output(condition + "\n" + stack);
             Dispatch(condition, stack, LogType.Exception);
         }
-
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", LogType.Assert); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(message, LogType.Assert); }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
 
         static void Write(object message, LogType type)
         {
@@ -73,11 +56,5 @@ namespace UnityEngine
     public class StackTraceUtility
     {
         public static string ExtractStackTrace() { return new StackTrace(1, true).ToString(); }
-        public static string ExtractStringFromException(object exception)
-        {
-            Exception e = exception as Exception;
-            if (e == null) return "";
-            return e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
-        }
     }
 }

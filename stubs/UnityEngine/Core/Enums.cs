@@ -1,4 +1,4 @@
-// Stand-in for Unity's small enums and constants: UnityEngine.LogType, SleepTimeout, SendMessageOptions, RuntimePlatform, Space.
+// Stand-in for Unity's small enums and constants: UnityEngine.LogType, SleepTimeout, SendMessageOptions.
 namespace UnityEngine
 {
     public enum LogType
@@ -20,16 +20,5 @@ namespace UnityEngine
     {
         RequireReceiver = 0,
         DontRequireReceiver = 1
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
-    }
-
-    public enum Space
-    {
-        World = 0,
-        Self = 1
     }
 }

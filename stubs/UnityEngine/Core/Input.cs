@@ -73,7 +73,6 @@ namespace UnityEngine
         // A frame with no input change.
         public static void QueueIdle() { s_Queue.Enqueue(new Step()); }
         public static int PendingSteps { get { return s_Queue.Count; } }
-        public static void ClearQueue() { s_Queue.Clear(); }
 
         static string KeyText(KeyCode key)
         {
@@ -138,14 +137,10 @@ namespace UnityEngine
         // ---- Unity API ----
         // Bottom-left origin, in pixels.
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static bool mousePresent { get { return true; } }
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_Held[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_Down[button]; }
         public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && s_Up[button]; }
 
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
@@ -162,8 +157,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetKey(KeyCode key) { return s_KeysHeld.Contains(key) || MouseKey(key, s_Held); }
-        public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key) || MouseKey(key, s_Down); }
         public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key) || MouseKey(key, s_Up); }
         static bool MouseKey(KeyCode key, bool[] state)
         {
@@ -175,7 +168,5 @@ namespace UnityEngine
         public static IEnumerable<KeyCode> KeysDownThisFrame { get { return new List<KeyCode>(s_KeysDown); } }
 
         public static string inputString { get { return s_InputString; } }
-        public static bool anyKey { get { return s_KeysHeld.Count > 0 || s_Held[0] || s_Held[1] || s_Held[2]; } }
-        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_Down[0] || s_Down[1] || s_Down[2]; } }
     }
 }

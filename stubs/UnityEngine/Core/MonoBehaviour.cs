@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.MonoBehaviour: lifecycle state for the frame loop, coroutines, Invoke, print.
+// Stand-in for Unity's UnityEngine.MonoBehaviour: lifecycle state for the frame loop, coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool m_EnabledState;   // OnEnable delivered and not yet followed by OnDisable
         internal bool m_Started;
         internal bool m_StartQueued;
-
-        public bool useGUILayout { get; set; } = true;
 
         // Brings Awake / OnEnable / OnDisable up to date with enabled and activeInHierarchy.
         internal void UpdateActivation()
@@ -43,7 +41,7 @@ namespace UnityEngine
                 m_EnabledState = false;
                 PlayerLoop.CallMessage(this, "OnDisable");
             }
-            if (!active) PlayerLoop.StopCoroutinesOf(this, null);
+            if (!active) PlayerLoop.StopCoroutinesOf(this);
         }
 
         // ---- coroutines ----
@@ -57,28 +55,5 @@ namespace UnityEngine
             }
             return PlayerLoop.StartCoroutine(this, routine);
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator routine = PlayerLoop.InvokeByName(this, methodName, value) as IEnumerator;
-            if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            Coroutine co = StartCoroutine(routine);
-            if (co != null) co.m_MethodName = methodName;
-            return co;
-        }
-        public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutinesOf(this, co => co.m_Routine == routine); }
-        public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutinesOf(this, co => co == routine); }
-        public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutinesOf(this, co => co.m_MethodName == methodName); }
-        public void StopAllCoroutines() { PlayerLoop.StopCoroutinesOf(this, null); }
-
-        // ---- Invoke ----
-        public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.CancelInvokes(this, null); }
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -25,8 +25,6 @@ namespace UnityEngine
         internal virtual string GetNameInternal() { return m_Name; }
         internal virtual void SetNameInternal(string value) { m_Name = value ?? ""; }
 
-        public int GetInstanceID() { return m_InstanceID; }
-
         // True when the object was never created or has been destroyed: Unity's "fake null".
         internal static bool IsNullOrDestroyed(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
@@ -54,12 +52,8 @@ namespace UnityEngine
         // ---- Instantiate ----
         public static Object Instantiate(Object original) { return ObjectCloner.Instantiate(original, null, null, null, false); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return ObjectCloner.Instantiate(original, position, rotation, null, false); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return ObjectCloner.Instantiate(original, position, rotation, parent, true); }
-        public static Object Instantiate(Object original, Transform parent) { return ObjectCloner.Instantiate(original, null, null, parent, false); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return ObjectCloner.Instantiate(original, null, null, parent, instantiateInWorldSpace); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 
         // Copy of a non-scene object (texture, material, ...); media types may override to deep-copy their data.
         internal virtual Object CloneAsset()
@@ -76,12 +70,6 @@ namespace UnityEngine
         {
             if (IsNullOrDestroyed(obj)) return;
             PlayerLoop.QueueDestroy(obj, t);
-        }
-        public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (IsNullOrDestroyed(obj)) return;
-            PlayerLoop.DestroyNow(obj);
         }
         public static void DontDestroyOnLoad(Object target)
         {

@@ -15,7 +15,7 @@ namespace UnityEngine
         // the objects built before the first frame are all wired up before any of them gets a message.
         public static bool SceneLoading = true;
 
-        // Set by Application.Quit; the host should stop running frames.
+        // The host stops running frames when set (src never calls Application.Quit, so nothing sets it now).
         public static bool QuitRequested { get; internal set; }
 
         // Called at the end of a frame in which Application.LoadLevel asked for a level (after the old scene's objects are destroyed).
@@ -26,20 +26,9 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly Dictionary<string, MethodInfo> s_MethodCache = new Dictionary<string, MethodInfo>();
         static string s_PendingLevel;
         static readonly List<AsyncOperation> s_LevelOperations = new List<AsyncOperation>();
-
-        class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Time;
-            public float Repeat;
-        }
-
-        public static bool InFrame { get { return s_InFrame; } }
 
         // ---- the frame ----
         public static void RunFrame()
@@ -54,7 +43,6 @@ namespace UnityEngine
                 RunStarts();
                 foreach (MonoBehaviour mb in LiveBehaviours())
                     if (mb.m_EnabledState && mb.m_Started && !mb.m_Destroyed) CallMessage(mb, "Update");
-                RunInvokes();
                 StepCoroutines(false);
                 foreach (MonoBehaviour mb in LiveBehaviours())
                     if (mb.m_EnabledState && mb.m_Started && !mb.m_Destroyed) CallMessage(mb, "LateUpdate");
@@ -68,11 +56,6 @@ namespace UnityEngine
             {
                 s_InFrame = false;
             }
-        }
-
-        public static void RunFrames(int count)
-        {
-            for (int i = 0; i < count; i++) RunFrame();
         }
 
         static void CallOnGUIOfAll()
@@ -217,13 +200,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal static object InvokeByName(MonoBehaviour mb, string name, object value)
-        {
-            MethodInfo m = FindMessage(mb.GetType(), name, value == null ? 0 : 1);
-            if (m == null) return null;
-            return Invoke(mb, m, value);
-        }
-
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -252,8 +228,6 @@ namespace UnityEngine
             co.m_WaitFrame = Time.frameCount;
             if (y is IEnumerator && !(y is CustomYieldInstruction))
                 y = StartCoroutine(co.m_Owner, (IEnumerator)y);
-            else if (y is WaitForSeconds)
-                co.m_ResumeTime = Time.time + ((WaitForSeconds)y).m_Seconds;
             co.m_Waiting = y;
         }
 
@@ -271,7 +245,6 @@ namespace UnityEngine
             bool nextFrame = Time.frameCount > co.m_WaitFrame;
             if (w == null) return nextFrame;
             if (w is Coroutine) return ((Coroutine)w).m_Done;
-            if (w is WaitForSeconds) return nextFrame && Time.time >= co.m_ResumeTime;
             if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
             PropertyInfo isDone = IsDoneProperty(w);
             if (isDone != null)
@@ -295,35 +268,10 @@ namespace UnityEngine
             s_Coroutines.RemoveAll(c => c.m_Done);
         }
 
-        internal static void StopCoroutinesOf(MonoBehaviour owner, Predicate<Coroutine> match)
+        internal static void StopCoroutinesOf(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_Coroutines)
-                if (ReferenceEquals(co.m_Owner, owner) && (match == null || match(co))) co.m_Done = true;
-        }
-
-        // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + time, Repeat = repeat });
-        }
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Exists(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-        }
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in new List<InvokeEntry>(s_Invokes))
-            {
-                if (!s_Invokes.Contains(e)) continue;
-                if (e.Owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
-                if (Time.time < e.Time) continue;
-                if (e.Repeat > 0f) e.Time += e.Repeat; else s_Invokes.Remove(e);
-                if (e.Owner.isActiveAndEnabled) InvokeByName(e.Owner, e.Method, null);
-            }
+                if (ReferenceEquals(co.m_Owner, owner)) co.m_Done = true;
         }
 
         // ---- destroy ----
@@ -372,8 +320,7 @@ namespace UnityEngine
             {
                 if (mb.m_EnabledState) { mb.m_EnabledState = false; CallMessage(mb, "OnDisable"); }
                 if (mb.m_Awoken) CallMessage(mb, "OnDestroy");
-                StopCoroutinesOf(mb, null);
-                CancelInvokes(mb, null);
+                StopCoroutinesOf(mb);
                 s_Deferred.Remove(mb);
             }
             c.m_Destroyed = true;
@@ -432,7 +379,6 @@ namespace UnityEngine
             }
             foreach (GameObject go in GameObject.AllLive())
                 if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null) && !go.m_DontDestroyOnLoad) DestroyGameObject(go);
-            Application.SetLoadedLevel(level);
             // The new level's objects are all built before any of them gets Awake/OnEnable, as in a scene load.
             SceneLoading = true;
             try
@@ -459,7 +405,6 @@ namespace UnityEngine
             s_StartQueue.Clear();
             s_Coroutines.Clear();
             s_DestroyQueue.Clear();
-            s_Invokes.Clear();
             s_PendingLevel = null;
             s_LevelOperations.Clear();
             SceneLoading = true;

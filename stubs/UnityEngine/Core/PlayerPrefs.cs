@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public class PlayerPrefsException : Exception
     {
-        public PlayerPrefsException(string error) : base(error) { }
     }
 
     public static class PlayerPrefs
@@ -84,21 +83,18 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
         {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
         public static void SetFloat(string key, float value) { Values[key] = value; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue)
         {
             object v;
             return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             object v;
@@ -106,7 +102,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         // Forgets unsaved values (the next read loads the file again).
         internal static void ResetState() { s_Values = null; }

@@ -16,14 +16,6 @@ namespace UnityEngine
         public static float dpi { get { if (s_Dpi < 0f) s_Dpi = StandInSettings.ScreenDpi; return s_Dpi; } }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; } = true;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_Width = width;
-            s_Height = height;
-            fullScreen = fullscreen;
-        }
 
         internal static void ResetState()
         {

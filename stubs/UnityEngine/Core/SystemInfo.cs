@@ -10,12 +10,6 @@ namespace UnityEngine
 
         public static int systemMemorySize { get { return 2048; } }
         public static int graphicsMemorySize { get { return 512; } }
-        public static int processorCount { get { return 4; } }
-        public static string deviceModel { get { return "StandIn Phone"; } }
-        public static string deviceName { get { return "StandIn Phone"; } }
-        public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
-        public static int maxTextureSize { get { return 4096; } }
-        public static bool supportsRenderTextures { get { return true; } }
 
         // One id per data folder (so two game processes with their own folders are two devices), kept across runs.
         public static string deviceUniqueIdentifier

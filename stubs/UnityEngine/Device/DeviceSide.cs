@@ -17,21 +17,10 @@ namespace UnityEngine
         // The installed package.
         public static string PackageName { get; set; } = "com.veltanor.threedvirtualtabletop";
         public static string VersionName { get; set; } = "2.0";
-        // True after the game moved itself to the background (moveUnityAppToBack) until BringToFront.
-        public static bool InBackground { get; private set; }
-
-        // The user brings the app back: focus and resume, in a later frame.
-        public static void BringToFront()
-        {
-            if (!InBackground) return;
-            InBackground = false;
-            DeviceFrameHook.Post(() => { PlayerLoop.SendApplicationPause(false); PlayerLoop.SendApplicationFocus(true); });
-        }
 
         internal static void MoveToBack()
         {
             Debug.Log("Device: the app moved to the background.");
-            InBackground = true;
             DeviceFrameHook.Post(() => { PlayerLoop.SendApplicationFocus(false); PlayerLoop.SendApplicationPause(true); });
         }
 
@@ -39,7 +28,6 @@ namespace UnityEngine
         internal static void ResetState()
         {
             NextPhoto = null;
-            InBackground = false;
             JavaClasses.ResetState();
             DeviceFrameHook.ResetState();
         }

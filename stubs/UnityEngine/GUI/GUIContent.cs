@@ -7,8 +7,6 @@ namespace UnityEngine
         public Texture image { get; set; }
         public string tooltip { get; set; }
 
-        public GUIContent() : this(string.Empty) { }
-
         public GUIContent(string text)
         {
             this.text = text;

@@ -11,7 +11,6 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
         // Normalized viewport rectangle on the target.
         internal Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
@@ -107,7 +106,6 @@ namespace UnityEngine
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         // A ray from the near plane through the point (screen z is ignored).
         public Ray ViewportPointToRay(Vector3 position)

@@ -50,9 +50,7 @@ namespace UnityEngine
         internal void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
         internal Color GetColor(string propertyName) { Color c; return m_Colors.TryGetValue(propertyName, out c) ? c : Color.white; }
         internal void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
-        internal Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_Scales.TryGetValue(propertyName, out v) ? v : new Vector2(1f, 1f); }
         public void SetTextureScale(string propertyName, Vector2 scale) { m_Scales[propertyName] = scale; }
-        internal Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_Offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_Offsets[propertyName] = offset; }
 
         // Instantiate(material) copies the properties.

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Mesh, CombineInstance and MeshFilter: a mesh holds its vertex data and sub-mesh triangle lists (copies in and out, as Unity does), bounds and normals are computed, CombineMeshes really concatenates; nothing is drawn.
+// Stand-in for Unity's UnityEngine.Mesh, CombineInstance and MeshFilter: a mesh holds its vertex data and sub-mesh triangle lists (copies in and out, as Unity does), bounds are computed, CombineMeshes really concatenates; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -60,8 +60,6 @@ namespace UnityEngine
             m_SubMeshes[submesh] = Copy(triangles);
         }
 
-        internal int[] GetTriangles(int submesh) { return Copy(m_SubMeshes[submesh]); }
-
         void CheckIndices(int[] indices)
         {
             if (indices == null) return;
@@ -80,23 +78,7 @@ namespace UnityEngine
             m_Bounds = b;
         }
 
-        // Area-weighted face normals averaged per vertex.
-        public void RecalculateNormals()
-        {
-            Vector3[] n = new Vector3[m_Vertices.Length];
-            foreach (int[] sub in m_SubMeshes)
-                for (int t = 0; t + 2 < sub.Length; t += 3)
-                {
-                    Vector3 a = m_Vertices[sub[t]], b = m_Vertices[sub[t + 1]], c = m_Vertices[sub[t + 2]];
-                    Vector3 face = Vector3.Cross(b - a, c - a);
-                    n[sub[t]] += face; n[sub[t + 1]] += face; n[sub[t + 2]] += face;
-                }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            m_Normals = n;
-        }
-
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             List<Vector3> verts = new List<Vector3>(), norms = new List<Vector3>();

@@ -8,22 +8,10 @@ namespace UnityEngine
         int m_Width, m_Height;
         Color32[] m_Pixels;
 
-        public RenderTexture(int width, int height, int depth)
-        {
-            m_Width = width;
-            m_Height = height;
-            this.depth = depth;
-        }
-
         public static RenderTexture active { get; set; }
 
         public override int width { get { return m_Width; } }
         public override int height { get { return m_Height; } }
-        public int depth { get; set; }
-
-        public bool Create() { EnsureCreated(); return true; }
-        public bool IsCreated() { return m_Pixels != null; }
-        public void Release() { m_Pixels = null; }
 
         void EnsureCreated()
         {

@@ -18,12 +18,6 @@ namespace UnityEngine
             set { SetSlot0(value, false); }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { SetAll(value); }
-        }
-
         // Reading gives this renderer's own copy of the material (made on first read), as Unity does.
         public Material material
         {

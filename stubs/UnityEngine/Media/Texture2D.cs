@@ -47,7 +47,6 @@ namespace UnityEngine
 
         public override int width { get { return m_Width; } }
         public override int height { get { return m_Height; } }
-        public TextureFormat format { get { return m_Format; } }
         public int mipmapCount { get { return m_Mips.Length; } }
 
         void Allocate(int w, int h)
@@ -82,7 +81,6 @@ namespace UnityEngine
         }
 
         // ---- pixels ----
-        public Color[] GetPixels() { return GetPixels(0); }
         public Color[] GetPixels(int miplevel)
         {
             Color32[] src = Level(miplevel);
@@ -118,11 +116,6 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) { return m_Mips[0][Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)]; }
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Mips[0][y * m_Width + x] = Stored(color);
-        }
 
         // Bilinear sample of mip 0 at normalized coordinates; pixel centres at (i + 0.5) / size.
         public Color GetPixelBilinear(float u, float v)
@@ -135,17 +128,8 @@ namespace UnityEngine
         }
 
         // ---- size and upload ----
-        public bool Resize(int width, int height) { return Resize(width, height, m_Format, m_MipChain); }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            m_Format = format;
-            m_MipChain = hasMipMap;
-            Allocate(width, height);
-            return true;
-        }
 
         public void Apply() { Apply(true, false); }
-        public void Apply(bool updateMipmaps) { Apply(updateMipmaps, false); }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
         {
             if (updateMipmaps) RebuildMips();

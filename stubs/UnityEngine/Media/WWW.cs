@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.WWW: file:// URLs are read at once; http(s):// URLs are fetched with a real GET on a background task; isDone, error, bytes, text and texture as Unity gives them.
+// Stand-in for Unity's UnityEngine.WWW: file:// URLs are read at once; http(s):// URLs are fetched with a real GET on a background task; isDone, error, bytes and texture as Unity gives them.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -26,12 +26,10 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
 
         // null when the download succeeded.
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
         // A new mipmapped texture decoded from the bytes each time (Unity's 8x8 stand-in when they are not an image).
         public Texture2D texture
