@@ -106,7 +106,7 @@ namespace PlayerStandIn
         {
             Stopwatch watch = Stopwatch.StartNew();
             int frames = 0;
-            while (!Started && frames < StartFrameLimit && watch.Elapsed.TotalSeconds < StartSeconds && !PlayerLoop.QuitRequested)
+            while (!Started && frames < StartFrameLimit && watch.Elapsed.TotalSeconds < StartSeconds)
             {
                 PlayerLoop.RunFrame();
                 frames++;
@@ -119,7 +119,7 @@ namespace PlayerStandIn
         // ---- running ----
         public void RunFrames(int count)
         {
-            for (int i = 0; i < count && !PlayerLoop.QuitRequested; i++) PlayerLoop.RunFrame();
+            for (int i = 0; i < count; i++) PlayerLoop.RunFrame();
         }
 
         // Runs frames until the queued input is used up, then a few more for at least SettleSeconds of real time
@@ -127,9 +127,9 @@ namespace PlayerStandIn
         public void Settle()
         {
             int guard = 0;
-            while (Input.PendingSteps > 0 && guard++ < 10000 && !PlayerLoop.QuitRequested) PlayerLoop.RunFrame();
+            while (Input.PendingSteps > 0 && guard++ < 10000) PlayerLoop.RunFrame();
             Stopwatch watch = Stopwatch.StartNew();
-            for (int i = 0; (i < SettleFrames || watch.Elapsed.TotalSeconds < SettleSeconds) && !PlayerLoop.QuitRequested; i++)
+            for (int i = 0; (i < SettleFrames || watch.Elapsed.TotalSeconds < SettleSeconds); i++)
             {
                 PlayerLoop.RunFrame();
                 if (i >= SettleFrames) Thread.Sleep(10);
@@ -140,7 +140,7 @@ namespace PlayerStandIn
         public void Wait(double seconds)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (watch.Elapsed.TotalSeconds < seconds && !PlayerLoop.QuitRequested)
+            while (watch.Elapsed.TotalSeconds < seconds)
             {
                 PlayerLoop.RunFrame();
                 Thread.Sleep(10);
@@ -223,11 +223,6 @@ namespace PlayerStandIn
             try
             {
                 string output = Dispatch(verb, rest);
-                if (PlayerLoop.QuitRequested && !Quitted)
-                {
-                    Quit();
-                    output += "the game quit (Application.Quit)\n";
-                }
                 return output;
             }
             catch (Exception e) when (!(e is OutOfMemoryException))

@@ -15,8 +15,6 @@ namespace UnityEngine
         // the objects built before the first frame are all wired up before any of them gets a message.
         public static bool SceneLoading = true;
 
-        // The host stops running frames when set (src never calls Application.Quit, so nothing sets it now).
-        public static bool QuitRequested { get; internal set; }
 
         // Called at the end of a frame in which Application.LoadLevel asked for a level (after the old scene's objects are destroyed).
         public static Action<string> LevelLoader;
@@ -408,7 +406,6 @@ namespace UnityEngine
             s_PendingLevel = null;
             s_LevelOperations.Clear();
             SceneLoading = true;
-            QuitRequested = false;
             LevelLoader = null;
             FrameSeconds = 1f / 30f;
             Time.ResetState();
