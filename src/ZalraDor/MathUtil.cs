@@ -10,12 +10,7 @@ namespace ZalraDor
         /// </summary>
         public static int NextPowerOf2GreaterThan(int n)
         {
-            int powerOf2 = 1;
-            while (powerOf2 > 0 && powerOf2 <= n)
-            {
-                powerOf2 <<= 1;
-            }
-            return powerOf2;
+            return UnityEngine.Mathf.NextPowerOfTwo(UnityEngine.Mathf.Max(n + 1, 1));
         }
 
         /// <summary>
@@ -23,12 +18,7 @@ namespace ZalraDor
         /// </summary>
         public static int PowerOf2EqualOrGreaterThan(int n)
         {
-            int powerOf2 = 1;
-            while (powerOf2 > 0 && powerOf2 < n)
-            {
-                powerOf2 <<= 1;
-            }
-            return powerOf2;
+            return UnityEngine.Mathf.NextPowerOfTwo(UnityEngine.Mathf.Max(n, 1));
         }
     }
 }
