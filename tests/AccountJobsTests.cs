@@ -137,7 +137,7 @@ public class AccountJobsTests
     }
 
     [Fact]
-    public void BuyingTheMonthlySubscriptionIsRefusedUnlessTheStoreLetsItThrough()
+    public void BuyingTheMonthlySubscriptionIsRefusedUnlessTheStoreAndTheServerLetItThrough()
     {
         using var online = new Online();
         using var game = new Game();
@@ -152,7 +152,17 @@ public class AccountJobsTests
         Assert.Contains("ActiveStatusText: text \"0\"", screen);
         Assert.Empty(online.Services.TableRows("usersubscriptions"));
 
+        // The store takes the payment, but the server records no subscription that a test's call did not let through.
         Unibiller.StandInApproveNextPurchase("sm001");
+        game.Run("call ViewTubs.OnRaceTubMoonPressed");
+        game.Run("wait 2");
+        screen = game.Run("show");
+        Assert.Contains("MoonErrorText: text \"The purchase could not be recorded.", screen);
+        Assert.Contains("ActiveStatusText: text \"0\"", screen);
+        Assert.Empty(online.Services.TableRows("usersubscriptions"));
+
+        Unibiller.StandInApproveNextPurchase("sm001");
+        online.Services.ExpectPurchase();
         game.Run("call ViewTubs.OnRaceTubMoonPressed");
         game.Run("wait 2");
         screen = game.Run("show");

@@ -24,9 +24,10 @@ public class MultiplayerJobsTests
     }
 
     // A paid subscription, behind the store's gate by the test's own call, bought from the Account screen.
-    static void BuySubscription(Game game)
+    static void BuySubscription(Online online, Game game)
     {
         Unibiller.StandInApproveNextPurchase("sm001");
+        online.Services.ExpectPurchase();
         game.Run("call ViewAccount.OnRaceTubPressed");
         game.Run("wait 2");
     }
@@ -44,7 +45,7 @@ public class MultiplayerJobsTests
         Assert.Contains("You need a subscription to start a multiplayer game.", game.Run("show"));
         game.Run("call ViewTubs.OnBackPressed");
 
-        BuySubscription(game);
+        BuySubscription(online, game);
         game.Run("set ViewAccount.GameNameInput Friday");
         game.Run("call ViewAccount.OnCreateGamePressed");
         game.Run("wait 2");
@@ -65,7 +66,7 @@ public class MultiplayerJobsTests
         game.Run("call ViewTabletop.OnMapsPressed");
         game.Run("wait 0.5");
         game.Run("click Armory");
-        HostFriday(game);
+        HostFriday(online, game);
 
         online.Services.Settings.Account = "Bob Example";
         using var bob = new OtherPlayer();
@@ -104,7 +105,7 @@ public class MultiplayerJobsTests
     {
         using var online = new Online();
         using var game = new Game();
-        HostFriday(game);
+        HostFriday(online, game);
         online.Services.Settings.Account = "Bob Example";
         online.Services.AddPromoCode("BOB-1", 1);
         using var bob = new OtherPlayer();
@@ -154,7 +155,7 @@ public class MultiplayerJobsTests
     {
         using var online = new Online();
         using var game = new Game();
-        HostFriday(game);
+        HostFriday(online, game);
         online.Services.Settings.Account = "Bob Example";
         using var bob = new OtherPlayer();
         LogIn(bob.Run);
@@ -172,9 +173,11 @@ public class MultiplayerJobsTests
         game.Run("click Basilisk");
         game.Run("wait 2");
         bob.Run("wait 2");
+        Settle(game, bob);
         string bobScreen = bob.Run("show");
         Assert.Contains("tabletop map \"Library\"", bobScreen);
-        Assert.Contains("miniature \"Basilisk\"", bobScreen);
+        // It stands where it landed on the GM's table, before anyone drags it.
+        Assert.Contains(Mini(game.Run("show"), "Basilisk").Groups[4].Value, bobScreen);
 
         bob.Run("call ViewAccount.OnBackPressed");
         bob.Run("call ViewTabletop.OnMiniaturesPressed");
@@ -266,10 +269,10 @@ public class MultiplayerJobsTests
     }
 
     // Signs in, buys a subscription and hosts the game "Friday".
-    static void HostFriday(Game game)
+    static void HostFriday(Online online, Game game)
     {
         LogIn(game.Run);
-        BuySubscription(game);
+        BuySubscription(online, game);
         game.Run("set ViewAccount.GameNameInput Friday");
         game.Run("call ViewAccount.OnCreateGamePressed");
         game.Run("wait 2");

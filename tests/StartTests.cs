@@ -38,8 +38,11 @@ public class StartTests
     public void BugSceneRevealsItsGrids()
     {
         var host = PlayerHost.Start("ios64bitbug");
-        Assert.True(host.Started);
+        string screen = host.Run("show");
         host.Quit();
         PlayerHost.ResetEngine();
+        Assert.Contains("Reveal grids complete.", host.Log);
+        Assert.Contains("tabletop map \"Bug Test\"", screen);
+        Assert.Contains("fog of war: 24 areas and 4032 squares visible", screen);
     }
 }

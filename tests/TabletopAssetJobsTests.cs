@@ -19,9 +19,8 @@ public class TabletopAssetJobsTests
         game.Run("click Library");
 
         game.Restart();
-        game.Run("frames 30");
 
-        string screen = game.Run("show");
+        string screen = game.Run("show");   // the start is complete when the saved table is back
         Assert.Contains("tabletop map \"Library\"", screen);
         Assert.Contains("4 miniatures", screen);
         Assert.Contains("miniature \"Naivara\" at (-5.5, 0.0, 1.5), size 1 [locked]", screen);

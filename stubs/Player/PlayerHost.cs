@@ -16,8 +16,9 @@ namespace PlayerStandIn
 {
     public sealed class PlayerHost
     {
-        // Frames run after the input queue is empty, so the game answers what the input did.
-        public static int SettleFrames = 5;
+        // Game time and real time run after the input queue is empty, so the game answers what the input did and a screen
+        // it opened has finished its transition: 0.2 s of game time for the IMGUI screens (GUIView.TransitionDuration),
+        // 0.2 s of real time for the uGUI views (ViewBehaviour.AnimationPeriod).
         public static double SettleSeconds = 0.3;
         // Start-up runs frames until the first screen is up, at most this many (and StartSeconds of real time).
         public static int StartFrameLimit = 3000;
@@ -106,13 +107,25 @@ namespace PlayerStandIn
         {
             Stopwatch watch = Stopwatch.StartNew();
             int frames = 0;
-            while (!Started && frames < StartFrameLimit && watch.Elapsed.TotalSeconds < StartSeconds)
+            Func<Func<bool>, bool> runUntil = done =>
             {
-                PlayerLoop.RunFrame();
-                frames++;
-                if (frames > 30) Thread.Sleep(2);
+                while (!done() && frames < StartFrameLimit && watch.Elapsed.TotalSeconds < StartSeconds)
+                {
+                    PlayerLoop.RunFrame();
+                    frames++;
+                    if (frames > 30) Thread.Sleep(2);
+                }
+                return done();
+            };
+            if (!runUntil(() => Started)) Console.Error.WriteLine("player: the " + Scene + " scene did not finish starting in " + frames + " frames");
+            else if (Scene == "main")
+            {
+                // SceneManager.Load() restores the saved table on the tabletop queue after Start(): the table is on the
+                // screen when the queue reaches an action queued behind it.
+                bool restored = false;
+                ((TabletopQueue)ScreenPrinter.FindObject(Root, "TabletopQueue")).Enqueue((ITabletopController tc, Action onComplete) => { restored = true; onComplete(); });
+                if (!runUntil(() => restored)) Console.Error.WriteLine("player: the saved table was not restored in " + frames + " frames");
             }
-            if (!Started) Console.Error.WriteLine("player: the " + Scene + " scene did not finish starting in " + frames + " frames");
             Settle();
         }
 
@@ -122,17 +135,16 @@ namespace PlayerStandIn
             for (int i = 0; i < count; i++) PlayerLoop.RunFrame();
         }
 
-        // Runs frames until the queued input is used up, then a few more for at least SettleSeconds of real time
-        // (the views' transitions run on the clock).
+        // Runs frames until the queued input is used up, then until SettleSeconds of both game time and real time have passed.
         public void Settle()
         {
             int guard = 0;
             while (Input.PendingSteps > 0 && guard++ < 10000) PlayerLoop.RunFrame();
             Stopwatch watch = Stopwatch.StartNew();
-            for (int i = 0; (i < SettleFrames || watch.Elapsed.TotalSeconds < SettleSeconds); i++)
+            for (int i = 0; i < SettleSeconds / PlayerLoop.FrameSeconds || watch.Elapsed.TotalSeconds < SettleSeconds; i++)
             {
                 PlayerLoop.RunFrame();
-                if (i >= SettleFrames) Thread.Sleep(10);
+                Thread.Sleep(10);
             }
         }
 

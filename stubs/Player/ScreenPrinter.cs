@@ -43,7 +43,7 @@ namespace PlayerStandIn
         // The 3D table the camera shows: the map and the miniatures of the game's TabletopModel.
         static void PrintTabletop(StringBuilder sb, object root)
         {
-            object model = FindObject(root, "TabletopModel", 4, new HashSet<object>(ReferenceEqualityComparer.Instance));
+            object model = FindObject(root, "TabletopModel");
             if (model == null) return;
             object args = Get(model, "MapArgs");
             string mapName = args != null ? Uri.UnescapeDataString(Convert.ToString(Get(args, "EscapedName") ?? Get(args, "Name"))) : null;
@@ -90,8 +90,9 @@ namespace PlayerStandIn
         }
 
         // The first object of the named type reachable through the fields of o (breadth first, up to depth).
-        static object FindObject(object o, string typeName, int depth, HashSet<object> seen)
+        public static object FindObject(object o, string typeName, int depth = 4)
         {
+            HashSet<object> seen = new HashSet<object>(ReferenceEqualityComparer.Instance);
             List<object> level = new List<object> { o };
             for (int d = 0; d <= depth && level.Count > 0; d++)
             {

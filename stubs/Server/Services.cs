@@ -4,7 +4,7 @@
 //   tokens issued at login and required by tables and APIs (401 otherwise, as the service answers).
 // - The blobBlobs table script (SAS URLs, blob lists, blob deletes) and Azure blob storage at blob/<container>/<name>.
 // - Google sign-in for the device bridge: signin/google and signin/google/userinfo for the account named in Settings.
-// State is kept in memory. In-process use: new Services(settings).Start(), ServiceUrl, AddPromoCode(), Stop().
+// State is kept in memory. In-process use: new Services(settings).Start(), ServiceUrl, AddPromoCode(), ExpectPurchase(), Stop().
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,6 +39,7 @@ namespace ServerStandIn
         private readonly Dictionary<string, string> googleAccessTokens = new Dictionary<string, string>();
         private readonly Dictionary<string, string> zumoTokens = new Dictionary<string, string>();
         private readonly Dictionary<string, int> promoCodes = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        private int expectedPurchases;
         private readonly Dictionary<string, Blob> blobs = new Dictionary<string, Blob>();
         private readonly byte[] blobSigningKey = RandomNumberGenerator.GetBytes(32);
         private WebApplication app;
@@ -115,6 +116,15 @@ namespace ServerStandIn
             lock (sync)
             {
                 promoCodes[code] = subscriptions;
+            }
+        }
+
+        // One insert into usersubscriptions (the game recording a store purchase) that is let through. None are otherwise.
+        public void ExpectPurchase()
+        {
+            lock (sync)
+            {
+                expectedPurchases++;
             }
         }
 
@@ -354,6 +364,17 @@ namespace ServerStandIn
                         if (item == null || id != null)
                         {
                             return Answer.Error(400, "The request body must be a JSON object.");
+                        }
+                        if (string.Equals(table, SubscriptionsTable, StringComparison.OrdinalIgnoreCase))
+                        {
+                            lock (sync)
+                            {
+                                if (expectedPurchases == 0)
+                                {
+                                    return Answer.Error(403, "No store purchase is waiting to be recorded.");
+                                }
+                                expectedPurchases--;
+                            }
                         }
                         JsonObject inserted = tables.Insert(table, item);
                         return inserted == null ? Answer.Error(409, "An item with the same id already exists.") : Answer.Json(201, inserted);

@@ -9,18 +9,10 @@ namespace TorvaTia
     /// </summary>
     public class MobileServiceClient : IMobileServiceClient
     {
-        /// <param name="applicationUrl">The service's address (a setting); requests fail while it is not set.</param>
+        /// <param name="applicationUrl">The service's address (a setting).</param>
         public MobileServiceClient(string applicationUrl, string applicationKey, IAzureMobileServicesLogIn azureLogIn, IHttp http, IMainThreadTasks mainThreadTasks)
         {
-            if (string.IsNullOrEmpty(applicationUrl))
-            {
-                SafeDebug.LogError("MobileServiceClient: the service address is not set.");
-                ApplicationUri = null;
-            }
-            else
-            {
-                ApplicationUri = new Uri(applicationUrl.TrimEnd('/') + "/");
-            }
+            ApplicationUri = new Uri(applicationUrl.TrimEnd('/') + "/");
             ApplicationKey = applicationKey ?? string.Empty;
             CurrentUser = null;
 

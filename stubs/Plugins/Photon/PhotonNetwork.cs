@@ -387,11 +387,10 @@ public static class PhotonNetwork
         }
     }
 
-    static readonly Dictionary<int, byte[]> lastSerialized = new Dictionary<int, byte[]>();
     static double nextSerializeTime;
 
     // Runs OnPhotonSerializeView of the observed component of each view this client owns, at sendRateOnSerialize,
-    // and sends what changed to the others.
+    // and sends its state to the others each time (as PUN's Unreliable mode), so a view that appears later gets it too.
     internal static void RunViewUpdate()
     {
         if (state != PeerState.Joined || connection == null || players.Count <= 1)
@@ -416,14 +415,7 @@ public static class PhotonNetwork
             {
                 continue;
             }
-            byte[] data = PhotonCodec.Encode(stream.ToArray());
-            byte[] previous;
-            if (lastSerialized.TryGetValue(view.viewID, out previous) && SameBytes(previous, data))
-            {
-                continue;
-            }
-            lastSerialized[view.viewID] = data;
-            updates.Add(new KeyValuePair<int, byte[]>(view.viewID, data));
+            updates.Add(new KeyValuePair<int, byte[]>(view.viewID, PhotonCodec.Encode(stream.ToArray())));
         }
         if (updates.Count == 0)
         {
@@ -482,10 +474,6 @@ public static class PhotonNetwork
         }
     }
 
-    static bool SameBytes(byte[] a, byte[] b)
-    {
-        return ((ReadOnlySpan<byte>)a).SequenceEqual(b);
-    }
     #endregion
 
     #region Properties of rooms and players
@@ -601,7 +589,6 @@ public static class PhotonNetwork
                         RebuildPlayerList();
                         master = PhotonPlayer.Find(masterId);
                         currentRoom = new Room(roomName, maxPlayers, roomProperties);
-                        lastSerialized.Clear();
                         state = PeerState.Joined;
                         if (created)
                         {
@@ -617,7 +604,6 @@ public static class PhotonNetwork
                         players.Remove(newPlayer);
                         players.Add(newPlayer);
                         RebuildPlayerList();
-                        lastSerialized.Clear(); // The newcomer gets the state of every observed view.
                         SendMonoMessage("OnPhotonPlayerConnected", newPlayer);
                     }
                     break;
@@ -711,7 +697,6 @@ public static class PhotonNetwork
         localPlayer.ChangeID(-1);
         players.Add(localPlayer);
         RebuildPlayerList();
-        lastSerialized.Clear();
     }
 
     static void RebuildPlayerList()

@@ -47,12 +47,6 @@ public class GoogleAccountManager : IGoogleAccountManager
     {
         SafeDebug.Log("GoogleAccountManager.OnGetAccessTokenSucceeded()");
 
-        if (string.IsNullOrEmpty(signInUrl))
-        {
-            OnFailed("The Google sign-in address is not set.");
-            return;
-        }
-
         var headers = new Dictionary<string, string>();
         headers.Add("Authorization", "Bearer " + accessToken);
 

@@ -34,15 +34,7 @@ public class MainThreadTasksBehaviour : MonoBehaviour, TorvaTia.IMainThreadTasks
         {
             foreach (Action task in operationArray)
             {
-                try
-                {
-                    task();
-                }
-                catch (Exception e)
-                {
-                    // One failing task must not lose the tasks queued after it.
-                    Debug.LogException(e);
-                }
+                task();
             }
         }
     }
@@ -52,10 +44,6 @@ public class MainThreadTasksBehaviour : MonoBehaviour, TorvaTia.IMainThreadTasks
     /// </summary>
     public void Call(Action action)
     {
-        if (action == null)
-        {
-            return;
-        }
         lock (tasksLock)
         {
             tasks.Enqueue(action);
