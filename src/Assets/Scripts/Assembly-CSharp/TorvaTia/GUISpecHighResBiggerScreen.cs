@@ -24,7 +24,7 @@ namespace TorvaTia
         public new float LogoTopMargin { get { return base.LogoTopMargin * Scale; } }
         
         public override float NewMapScale{ get { return base.NewMapScale * Scale; } }
-        public override Vector2 NewMiniaturePortraitSize { get { return base.NewMiniaturePortraitSize * Scale; } }
+        public override Vector2 NewMiniaturePortraitSize { get { return base.NewMiniaturePortraitSize; } }
         public override float NewMiniatureSizeFieldWidth { get { return base.NewMiniatureSizeFieldWidth * Scale; } }
         public override float PopoverButtonSize { get { return base.PopoverButtonSize * Scale; } }
         public override float PopoverToolbarHeight { get { return base.PopoverToolbarHeight * Scale; } }
