@@ -115,6 +115,7 @@ public class AssetCollections<T> : IHttpUseStatus, ITexturedAssetCollections, IA
         IDeviceSpec deviceSpec, IStorage storage, IHttpUseStatus httpUseStatus, System.Action onInitComplete)
     {
         this.httpUseStatus = httpUseStatus;
+        this.storage = storage;
         AssetCollections<T>.staticStorage = storage;
         string userFilePath = FileUtil.Combine(applicationWrapper.PersistentDataPath, new T().UserStoreFileName);
         LoadAsync<UserAssetCollection<T>>(userFilePath, (ITexturedAssetCollection userAssets) =>
