@@ -105,6 +105,7 @@ public class TopmostButton
         float horizontalMargin = (GUISpec.Current.ToolbarButtonSize - textSize.x)/2f;
         float xPos = position.xMin + horizontalMargin;
         Rect textRect = new Rect(xPos, position.yMin, textSize.x, GUISpec.Current.ToolbarButtonSize);
+        GUI.Label(textRect, this.textContent, textStyle);
 
         return noManipulationsWereContained;
     }
