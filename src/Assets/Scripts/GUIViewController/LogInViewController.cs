@@ -50,6 +50,11 @@ namespace DraleVik
         {
             base.Update();
 
+            if (this.nextViewController != null)
+            {
+                return;
+            }
+
             if (this.accountManager.LoggingInAutomatically)
             {
                 this.nextViewController = this.viewControllerFactoryTabletop.CreateLoggingInAutomaticallyViewController();
