@@ -65,7 +65,8 @@ public class FogOfWarCombiningQuadNode
 
     public void LayRectAsync(float xMin, float yMin, float xMax, float yMax, GameObject[] squareMeshPool)
     {
-        bool isLeaf = xMin == area.xMin && yMin == area.yMin && xMax == area.xMax && yMax == area.yMax && area.width <= MaxSize;
+        bool isLeaf = (xMin == area.xMin && yMin == area.yMin && xMax == area.xMax && yMax == area.yMax && area.width <= MaxSize)
+            || area.width <= 1f;
 
         if (isLeaf)
         {
