@@ -517,22 +517,32 @@ public class FogOfWarTotallingQuadNode
             return;
         }
 
-        var center = area.center;
-        int index = 0;
+        SetVisibleChildrenAsync(newlyVisibleArea, 0, optimizeImmediately, onComplete);
+    }
 
-        if (newlyVisibleArea.xMin >= center.x)
-            index |= 1;
-        if (newlyVisibleArea.yMin >= center.y)
-            index |= 2;
+    private void SetVisibleChildrenAsync(Rect newlyVisibleArea, int currentChildIndex, bool optimizeImmediately, Action onComplete)
+    {
+        if (currentChildIndex >= MaxChildren)
+        {
+            if (optimizeImmediately)
+                OptimizeDirtyAsync(0, onComplete);
+            else
+                onComplete();
+            return;
+        }
 
-        var child = children[index];
-        if (child != null)
+        int nextChildIndex = currentChildIndex + 1;
+        var child = children[currentChildIndex];
+        if (child != null && child.area.Overlaps(newlyVisibleArea))
         {
             this.dirty = true;
-            child.SetVisibleAsync(newlyVisibleArea, optimizeImmediately, onComplete);
+            child.SetVisibleAsync(newlyVisibleArea, optimizeImmediately, delegate
+            {
+                SetVisibleChildrenAsync(newlyVisibleArea, nextChildIndex, optimizeImmediately, onComplete);
+            });
         }
         else
-            onComplete();
+            SetVisibleChildrenAsync(newlyVisibleArea, nextChildIndex, optimizeImmediately, onComplete);
     }
 }
 
