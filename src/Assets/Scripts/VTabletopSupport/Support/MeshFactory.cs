@@ -890,7 +890,7 @@ public class MeshFactory
         double cardWidth = cardHeight;
         double cardBaseWidth = Math.Cos(checkAngle) * miniBaseTopRadius * 2d;
 
-        int largestDimension = Math.Min(64, portrait.width);
+        int largestDimension = MipWidthNotAbove(portrait.width, 64);
         float xyStep = 1f / largestDimension;
 
         float colourThreshold = 0.97843134f;
@@ -1797,6 +1797,16 @@ public class MeshFactory
                 break;
             }
         }
+    }
+
+    private static int MipWidthNotAbove(int width, int limit)
+    {
+        int mipWidth = width;
+        while (mipWidth > limit)
+        {
+            mipWidth >>= 1;
+        }
+        return mipWidth;
     }
 
     private Color ColourFromMipPixels(Color[] pixels, int mipSize, int u, int v) {
