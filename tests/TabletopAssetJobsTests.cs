@@ -156,7 +156,9 @@ public class TabletopAssetJobsTests
             game.Run("call ViewTabletop.OnMiniaturesPressed");
             game.Run("click " + Plus);
             game.Run("frames 20");                       // the new screen slides in
-            Assert.Contains("\"New Miniature\"", game.Run("show"));
+            string form = game.Run("show");
+            Assert.Contains("\"New Miniature\"", form);
+            Assert.DoesNotContain("Hello", form);
 
             game.Run("click Save");
             Assert.Contains("\"Enter a name\"", game.Run("show"));

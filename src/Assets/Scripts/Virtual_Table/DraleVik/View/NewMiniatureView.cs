@@ -62,8 +62,6 @@ public class NewMiniatureView : GUIView, INewMiniatureView, IView, IVisualOnlyVi
 			SafeDebug.Log("NewMiniatureView.OnGUI() frame: " + Time.frameCount);
 		}
 		
-		GUI.Label(new Rect(0f, 0f, 300f, 300f), "<b><color=white>Hello</color></b>");
-		
         base.OnGUI();
         DrawViewWithTopToolbar("New Miniature");
 
