@@ -11,6 +11,6 @@ public class FogOfWarTree : FogOfWarNode
 
 	public void NewMap(float minX, float minZ, float maxX, float maxZ, Texture2D blankTex)
 	{
-		area = new Rect(minX, maxZ, maxX - minX, maxZ - minZ);
+		area = new Rect(minX, minZ, maxX - minX, maxZ - minZ);
 	}
 }
