@@ -119,6 +119,7 @@ public class MapCombiningRectBehaviour : MonoBehaviour, IMapCombiningRect
 		int visibleCount = visible.Count;
 		int hiddenCount = hidden.Count;
 
+		ReleaseMesh(VisibleMeshFilter);
 		if (visibleCount > 0)
 		{
 			if (hiddenCount == 0)
@@ -146,6 +147,7 @@ public class MapCombiningRectBehaviour : MonoBehaviour, IMapCombiningRect
 			VisibleMeshFilter.mesh = null;
 		}
 
+		ReleaseMesh(HiddenMeshFilter);
 		if (hiddenCount > 0)
 		{
 			if (visibleCount == 0)
@@ -213,4 +215,12 @@ public class MapCombiningRectBehaviour : MonoBehaviour, IMapCombiningRect
 		}
 	}
 #endregion // Public Methods
+
+	private void ReleaseMesh(MeshFilter filter)
+	{
+		if (filter.sharedMesh != null)
+		{
+			Destroy(filter.sharedMesh);
+		}
+	}
 }
