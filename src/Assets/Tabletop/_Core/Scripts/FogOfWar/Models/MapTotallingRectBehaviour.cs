@@ -164,7 +164,7 @@ public class MapTotallingRectBehaviour : MonoBehaviour, IMapCombiningRect, IMapT
 			if (hiddenCount == 0)
 			{
 				AllVisible = true;
-				VisibleMeshFilter.mesh = meshFactory.CreateMapRect(this.area);
+				ReplaceMesh(VisibleMeshFilter, meshFactory.CreateMapRect(this.area));
 			}
 			else
 			{
@@ -178,13 +178,13 @@ public class MapTotallingRectBehaviour : MonoBehaviour, IMapCombiningRect, IMapT
 					combiners[i].mesh = meshFilter.sharedMesh;
 					combiners[i].transform = squareMesh.transform.localToWorldMatrix;
 				}
-				VisibleMeshFilter.mesh = new Mesh();
+				ReplaceMesh(VisibleMeshFilter, new Mesh());
 				VisibleMeshFilter.mesh.CombineMeshes(combiners);
 			}
 		}
 		else
 		{
-			VisibleMeshFilter.mesh = null;
+			ReplaceMesh(VisibleMeshFilter, null);
 		}
 
 		if (hiddenCount > 0)
@@ -192,7 +192,7 @@ public class MapTotallingRectBehaviour : MonoBehaviour, IMapCombiningRect, IMapT
 			if (visibleCount == 0)
 			{
 				AllHidden = true;
-				HiddenMeshFilter.mesh = meshFactory.CreateMapRect(this.area);
+				ReplaceMesh(HiddenMeshFilter, meshFactory.CreateMapRect(this.area));
 			}
 			else
 			{
@@ -206,13 +206,13 @@ public class MapTotallingRectBehaviour : MonoBehaviour, IMapCombiningRect, IMapT
 					combiners[i].mesh = meshFilter.sharedMesh;
 					combiners[i].transform = squareMesh.transform.localToWorldMatrix;
 				}
-				HiddenMeshFilter.mesh = new Mesh();
+				ReplaceMesh(HiddenMeshFilter, new Mesh());
 				HiddenMeshFilter.mesh.CombineMeshes(combiners);
 			}
 		}
 		else
 		{
-			HiddenMeshFilter.mesh = null;
+			ReplaceMesh(HiddenMeshFilter, null);
 		}
 
 		watch.Stop();
@@ -253,4 +253,13 @@ public class MapTotallingRectBehaviour : MonoBehaviour, IMapCombiningRect, IMapT
 		}
 	}
 	#endregion // Public Methods
+
+	private void ReplaceMesh(MeshFilter filter, Mesh mesh)
+	{
+		if (filter.sharedMesh != null)
+		{
+			Destroy(filter.sharedMesh);
+		}
+		filter.mesh = mesh;
+	}
 }
