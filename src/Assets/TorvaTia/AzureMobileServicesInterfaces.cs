@@ -189,7 +189,19 @@ namespace TorvaTia
             onBlobUploadSucceeded = onSucceeded;
             onBlobFailed = onFailed;
 
-            var content = System.IO.File.ReadAllBytes(fileName);
+            byte[] content;
+
+            try
+            {
+                content = System.IO.File.ReadAllBytes(fileName);
+            }
+            catch (Exception ex)
+            {
+                mainThreadTasks.LogError("Failed to read file for blob upload. " + ex.Message);
+                OnBlobFailed("Failed to read file for blob upload. " + ex.Message);
+                return;
+            }
+
             var request = (HttpWebRequest)WebRequest.Create(destinationUrl);
             request.ContentType = "image/png";
             request.Method = "PUT";
@@ -245,10 +257,19 @@ namespace TorvaTia
             {
                 var state = (AzureAsyncStateWithRequestContent)ar.AsyncState;
 
-                using (var stream = state.Request.EndGetRequestStream(ar))
+                try
                 {
-                    var length = state.Content.Length;
-                    stream.Write(state.Content, 0, length);
+                    using (var stream = state.Request.EndGetRequestStream(ar))
+                    {
+                        var length = state.Content.Length;
+                        stream.Write(state.Content, 0, length);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    mainThreadTasks.LogError("Error when getting request stream. " + ex.Message);
+                    mainThreadTasks.Call(() => DoActionString(state.OnFailed, "Error when getting request stream. " + ex.Message));
+                    return;
                 }
 
                 FinishBeginningTheRequest(state.Request, state.OnSucceeded, state.OnFailed);
@@ -308,25 +329,25 @@ namespace TorvaTia
             catch (ArgumentNullException ex)
             {
                 mainThreadTasks.LogError("Error when ending request. " + ex.Message);
-                state.OnFailed("Error when ending request. " + ex.Message);
+                mainThreadTasks.Call(() => DoActionString(state.OnFailed, "Error when ending request. " + ex.Message));
                 return;
             }
             catch (System.Net.WebException ex)
             {
                 mainThreadTasks.LogError("Error when ending request. " + ex.Message);
-                state.OnFailed("Error when ending request. " + ex.Message);
+                mainThreadTasks.Call(() => DoActionString(state.OnFailed, "Error when ending request. " + ex.Message));
                 return;
             }
             catch (System.InvalidOperationException ex)
             {
                 mainThreadTasks.LogError("Error when ending request. " + ex.Message);
-                state.OnFailed("Error when ending request. " + ex.Message);
+                mainThreadTasks.Call(() => DoActionString(state.OnFailed, "Error when ending request. " + ex.Message));
                 return;
             }
             catch (ArgumentException ex)
             {
                 mainThreadTasks.LogError("Error when ending request. " + ex.Message);
-                state.OnFailed("Error when ending request. " + ex.Message);
+                mainThreadTasks.Call(() => DoActionString(state.OnFailed, "Error when ending request. " + ex.Message));
                 return;
             }
 
