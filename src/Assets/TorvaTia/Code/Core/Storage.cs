@@ -68,6 +68,7 @@ namespace TorvaTia
         public void CreateDirectoryAsync(string directory, Action onSucceeded, Action<string> onFailed)
         {
             this.storageBehaviour.CreateDirectory(directory);
+            onSucceeded();
         }
 
         public void DeleteAsync(string path, Action onSucceeded, Action<string> onFailed) {
