@@ -608,6 +608,10 @@ public class AzureMobileServicesInternalBehaviour
                 e => { OnOperationFailedActionString("Failed to download user blob list.  " + e, state); }
             );
         }
+        else
+        {
+            OnOperationFailedActionString("Failed to download user blob list.  App user ID not set.", state);
+        }
     }
 
     private void OnFetchUserBlobListSucceeded(string response,
