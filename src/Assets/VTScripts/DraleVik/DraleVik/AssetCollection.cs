@@ -110,7 +110,10 @@ namespace DraleVik
             this.assetFromGuid.Clear();
             foreach (var asset in this.Assets)
             {
-                this.assetFromGuid.Add(asset.AssetID, asset);
+                if (this.assetFromGuid.ContainsKey(asset.AssetID) == false)
+                {
+                    this.assetFromGuid.Add(asset.AssetID, asset);
+                }
             }
         }
 
