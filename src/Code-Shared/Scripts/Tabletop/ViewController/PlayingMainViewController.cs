@@ -387,6 +387,7 @@ namespace TorvaTia
             playingMainView.FogOfWarHideAll -= this.OnFogOfWarHideAll;
             playingMainView.FogOfWarReveal -= this.OnFogOfWarReveal;
             playingMainView.FogOfWarRevealAll -= this.OnFogOfWarRevealAll;
+            sceneManager.MiniatureLockChanged -= OnMiniatureLockChanged;
         }
         #endregion
     }
