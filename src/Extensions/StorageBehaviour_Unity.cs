@@ -41,6 +41,8 @@ namespace ZalraDor
 
         IEnumerator DownloadBytes()
          {
+             Action<byte[]> onSucceeded = this.onSucceeded;
+             Action<string> onFailed = this.onFailed;
              WWW www = new WWW(url);
              yield return www;
     
