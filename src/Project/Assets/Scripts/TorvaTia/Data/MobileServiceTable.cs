@@ -25,7 +25,7 @@ public abstract class MobileServiceTable : TorvaTia.IMobileServiceTable
         string jsonString = item.Serialize();
 
         ZalraDor.SafeDebug.Log("About to begin request");
-        this.MobileServiceClient.HttpClient.BeginRequest("POST", path, jsonString, this.InsertSucceeded, failedCallback);
+        this.MobileServiceClient.HttpClient.BeginRequest("POST", path, jsonString, s => { this.succeededCallback = succeededCallback; this.InsertSucceeded(s); }, failedCallback);
     }
 
     public void BeginInsert(TorvaTia.IMobileServiceTableItem item, string query, Action<string> succeededCallback, Action<string> failedCallback)
@@ -41,7 +41,7 @@ public abstract class MobileServiceTable : TorvaTia.IMobileServiceTable
         var jsonString = item.SerializeDirty();
 
         ZalraDor.SafeDebug.Log("About to begin special insert request");
-        this.MobileServiceClient.HttpClient.BeginRequest("POST", fullRequest, jsonString, this.InsertSucceeded, failedCallback);
+        this.MobileServiceClient.HttpClient.BeginRequest("POST", fullRequest, jsonString, s => { this.succeededCallback = succeededCallback; this.InsertSucceeded(s); }, failedCallback);
     }
 
     public void BeginRead(string query, Dictionary<string, string> parameters, Action succeededCallback, Action<string> failedCallback)
@@ -176,7 +176,7 @@ public abstract class MobileServiceTable : TorvaTia.IMobileServiceTable
         string jsonString = item.SerializeDirty();
 
         ZalraDor.SafeDebug.Log("About to begin request");
-        this.MobileServiceClient.HttpClient.BeginRequest(MobileServiceTable.patchHttpMethod, uriWithId, jsonString, this.UpdateSucceeded, failedCallback);
+        this.MobileServiceClient.HttpClient.BeginRequest(MobileServiceTable.patchHttpMethod, uriWithId, jsonString, s => { this.succeededCallback = succeededCallback; this.UpdateSucceeded(s); }, failedCallback);
     }
 
     private void UpdateSucceeded(string responseString)
