@@ -69,7 +69,7 @@ namespace ZalraDor
             var flooredZ = Mathf.Floor(doublePosition.z);
             var halfInSquares = sizeInSquares * 0.5f;
             var x = (flooredX * sizeInSquares) + halfInSquares;
-            var y = flooredY;
+            var y = flooredY * sizeInSquares;
             var z = (flooredZ * sizeInSquares) + halfInSquares;
 
             var snapPosition = new Vector3(x, y, z);
