@@ -185,6 +185,7 @@ public class SceneManagerInternal {
                     state.Prefs.Save();
                     sw.Stop();
                     SafeDebug.Log("SceneManagerInternal.Save() all complete after " + sw.ElapsedMilliseconds + "ms.");
+                    onComplete();
                 } else {
                     state.ThreadPool.QueueUserWorkItem((notUsed) => {
                         var json = MiniJSON.Json.Serialize(jsonable);
@@ -193,10 +194,11 @@ public class SceneManagerInternal {
                             state.Prefs.Save();
                             sw.Stop();
                             SafeDebug.Log("SceneManagerInternal.Save() all complete after " + sw.ElapsedMilliseconds + "ms.");
+                            onComplete();
                         });
                     });
                 }
-            }, tabletopController, onComplete, state);
+            }, tabletopController, () => { }, state);
         } else {
             SafeDebug.Log("SceneManagerInternal.Save() not saving because the tabletop was clear.");
             onComplete();
