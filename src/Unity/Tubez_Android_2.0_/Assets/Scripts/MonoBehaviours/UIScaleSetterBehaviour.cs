@@ -26,7 +26,7 @@ public class UIScaleSetterBehaviour : MonoBehaviour
   {
     bool changed = GUISpec.OnGUI();
     
-    if (changed)
+    if (changed || Scaler.scaleFactor != GUISpec.GetPixelScaleFactorToMaintainConstantPhysicalSize())
     {
       Scaler.scaleFactor = GUISpec.GetPixelScaleFactorToMaintainConstantPhysicalSize(); 
       SafeDebug.Log(SafeDebug.eRichTextColour.normal, 
