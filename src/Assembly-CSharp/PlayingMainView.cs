@@ -188,7 +188,7 @@ public class PlayingMainView : GUIView, IPlayingMainView, IPoppedOverView, IView
 	protected override void OnStartedTransitionIn()
 	{
 		base.OnStartedTransitionIn();
-		UnityEngine.Camera.main.enabled = true;
+		GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>().enabled = true;
 	}
 
 	protected override void OnFinishedTransitionIn()

@@ -193,6 +193,14 @@ namespace UnityEngine
             return null;
         }
 
+        // The first active GameObject with this tag.
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in s_All)
+                if (!go.m_Destroyed && go.activeInHierarchy && go.CompareTag(tag)) return go;
+            return null;
+        }
+
         static bool MatchesPath(GameObject go, string[] parts, bool rooted)
         {
             Transform t = go.m_Transform;

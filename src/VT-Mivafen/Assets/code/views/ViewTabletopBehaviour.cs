@@ -499,7 +499,7 @@ public class ViewTabletopBehaviour : ViewBehaviour, IViewTabletopInteraction, IV
 	protected override void OnStartedTransitionIn() {
 		base.OnStartedTransitionIn();
 		// Enable the Camera that renders the Tabletop scene so a player can see it.
-		Camera.main.enabled = true;
+		GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>().enabled = true;
 	}
 	
 	protected override void OnFinishedTransitionOut() {
