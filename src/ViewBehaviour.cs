@@ -236,6 +236,7 @@ public class ViewBehaviour : MonoBehaviour, IViewBehaviour
 
 	public virtual void StartTransitionInBeneath()
 	{
+		transitioningInBeneath = true;
 		Container.SetActive(true);
 		OnStartedTransitionIn();
 	}
