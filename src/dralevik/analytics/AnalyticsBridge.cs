@@ -27,7 +27,10 @@ namespace DraleVik
                     SafeDebug.Log("androidAnalytics is null.");
                 }
 
-                androidAnalytics.Call("startSession");
+                if (androidAnalytics != null)
+                {
+                    androidAnalytics.Call("startSession");
+                }
 
                 if (androidAnalytics != null)
                 {
@@ -42,7 +45,7 @@ namespace DraleVik
 
         public static void EndSession()
         {
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("endSession");
             }
@@ -50,7 +53,7 @@ namespace DraleVik
 
         public static void LogError(string description, string stackTrace)
         {
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logError", description, stackTrace);
             }
@@ -58,7 +61,7 @@ namespace DraleVik
 
         public static void LogException(string description, string stackTrace)
         {
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logException", description, stackTrace);
             }
@@ -68,7 +71,7 @@ namespace DraleVik
         {
             GA.API.Design.NewEvent(eventName);
             
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logEvent", eventName);
             }
@@ -79,7 +82,7 @@ namespace DraleVik
             string combined = category + ":" + eventName;
             GA.API.Design.NewEvent(combined);
 
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logEvent", category, eventName);
             }
@@ -87,7 +90,7 @@ namespace DraleVik
 
         public static void LogPurchaseOfSubscription(string description)
         {
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logEvent", EventCategoryPurchaseSubscription, description);
             }
@@ -95,7 +98,7 @@ namespace DraleVik
 
         public static void LogScreen(string screenName)
         {
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logScreen", screenName);
             }
@@ -106,7 +109,7 @@ namespace DraleVik
             string combined = "Subscriber:" + description;
             GA.API.Design.NewEvent(combined);
 
-            if (!Application.isEditor)
+            if (!Application.isEditor && androidAnalytics != null)
             {
                 androidAnalytics.Call("logEvent", EventCategorySubscriber, description);
             }
