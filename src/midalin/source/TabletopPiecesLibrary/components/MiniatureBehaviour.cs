@@ -201,6 +201,10 @@ namespace TorvaTia
                     SetPositionAsync(location, tabletopController, onComplete);
                 }
             }
+            else
+            {
+                onComplete();
+            }
         }
         #endregion // Position and Rotation.
 
