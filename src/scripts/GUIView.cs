@@ -467,7 +467,7 @@ public class GUIView : IView, IVisualOnlyView
 		Vector2 textDimensions = style.CalcSize(new GUIContent(text));
 		float width = Mathf.Ceil(textDimensions.x * DimensionFactorOfSafety * 0.5f) * 2.0f;
 		float x = horizontalCentre - width * 0.5f;
-		return GUI.Button(new Rect(x, y, width, GUISpec.Current.ButtonHeight), text) && (transition == eTransition.None);
+		return GUI.Button(new Rect(viewOrigin.x + x, viewOrigin.y + y, width, GUISpec.Current.ButtonHeight), text, style) && (transition == eTransition.None);
 	}
 
 	protected bool ButtonAlignedTopLeftFitted(Vector2 topLeft, string text, GUIStyle style)
