@@ -60,6 +60,7 @@ namespace ZalraDor
                             bool deserializerSucceeded = deserialized is List<object>;
                             if (deserializerSucceeded)
                             {
+                                List<T> loadedItems = new List<T>();
                                 foreach (object jsonItem in (List<object>)deserialized)
                                 {
                                     if (deserializerSucceeded)
@@ -68,11 +69,15 @@ namespace ZalraDor
                                         deserializerSucceeded = item.TryDeserialize(jsonItem, jsonHelper);
                                         if (deserializerSucceeded)
                                         {
-                                            this.userItems.Add(item);
+                                            loadedItems.Add(item);
                                         }
                                     }
                                 }
-                                Changed();
+                                mainThreadQueue.Enqueue(() =>
+                                {
+                                    this.userItems.AddRange(loadedItems);
+                                    Changed();
+                                });
                             }
 
                             if (deserializerSucceeded)
@@ -93,6 +98,10 @@ namespace ZalraDor
                         (string errorDescription) =>
                         {
                             string fullError = "Failed to load collection data. " + errorDescription;
+                            mainThreadQueue.Enqueue(() =>
+                            {
+                                onFailed(fullError);
+                            });
                         });
                 }));
         }
@@ -222,6 +231,7 @@ namespace ZalraDor
         {
             // create a big string of all the items' JSON data:
             String savePath = this.GetSavePath(kindName);
+            List<T> itemsSnapshot = new List<T>(this.userItems);
 
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(
                 (object stateNotUsed) =>
@@ -229,8 +239,8 @@ namespace ZalraDor
                     // start the save on a different thread:
 
                     // Add our item data to list as JSON:
-                    List<object> listsJSON = new List<object>(userItems.Count);
-                    foreach (T item in this.userItems)
+                    List<object> listsJSON = new List<object>(itemsSnapshot.Count);
+                    foreach (T item in itemsSnapshot)
                     {
                         listsJSON.Add(item.JSONable(jsonHelper));
                     }
