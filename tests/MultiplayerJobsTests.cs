@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
-// The multiplayer jobs (issue 15) through the game's own MultiplayerManager, as the Player drives it: the Account
+// The multiplayer jobs through the game's own MultiplayerManager, as the Player drives it: the Account
 // screen's buttons, with the services and the Photon relay in the test's process, and a second game client as a
 // second Player process (the engine and the Photon client are static, one game per process).
 public class MultiplayerJobsTests

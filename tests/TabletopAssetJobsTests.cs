@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 13, items 1-7: the last tabletop at start, maps and miniatures (browse, place, add from a photo, remove).
+// The last tabletop at start, maps and miniatures (browse, place, add from a photo, remove).
 public class TabletopAssetJobsTests
 {
     const string Minus = "\uF068";   // the remove button of the press-and-hold popover

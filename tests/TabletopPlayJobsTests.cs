@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 13, jobs 8-14: playing on the table (moving and editing miniatures, fog of war, camera), scenarios, settings
+// Playing on the table (moving and editing miniatures, fog of war, camera), scenarios, settings
 // and help, driven as a user would from the Player.
 public class TabletopPlayJobsTests
 {
