@@ -175,7 +175,7 @@ public class MiniatureBehaviour : TorvaTia.BoardPieceBehaviour, IMiniature, IEqu
         Transform[] tfs = transform.GetComponentsInChildren<Transform>(true);
         foreach (Transform tf in tfs)
         {
-            tf.gameObject.layer = 9;
+            tf.gameObject.layer = ModelFactory.LayerMiniaturesHiddenByFogOfWar;
         }
 
         miniatureInternal.DisableRenderingAndRaycastHits(tabletopController, state);
@@ -235,7 +235,7 @@ public class MiniatureBehaviour : TorvaTia.BoardPieceBehaviour, IMiniature, IEqu
         Transform[] tfs = transform.GetComponentsInChildren<Transform>(true);
         foreach (Transform tf in tfs)
         {
-            tf.gameObject.layer = 8;
+            tf.gameObject.layer = ModelFactory.LayerMiniaturesVisible;
         }
 
         if (topDown == true)

@@ -33,7 +33,7 @@ public class FogOfWarReactorInternal
             // Find all miniatures on this grid that are still visible and update them.
             Vector3 tmpCenter = gridPosition + new Vector3(0.5f, 0f, 0.5f);
             const float diagonals = 0.707107f;  // = ((1f / 1.414214f) * 2f) * 0.5f;
-            List<IMiniature> minis = state.PhysicsWrapper.OverlapSphereForMiniatures(tmpCenter, diagonals, 256);
+            List<IMiniature> minis = state.PhysicsWrapper.OverlapSphereForMiniatures(tmpCenter, diagonals, ModelFactory.LayerMaskMiniaturesVisible);
 
             SetMiniaturesVisibilityIfVisibleAsync(minis, false, 0, tabletopController, () =>
             {
@@ -352,7 +352,7 @@ public class FogOfWarReactorInternal
             // Find all hidden miniatures on this grid and make them visible.
             Vector3 tmpCenter = gridPosition + new Vector3(0.5f, 0f, 0.5f);
             const float diagonals = 0.707107f;  // = ((1f / 1.414214f) * 2f) * 0.5f;
-            List<IMiniature> minis = state.PhysicsWrapper.OverlapSphereForMiniatures(tmpCenter, diagonals, 512);
+            List<IMiniature> minis = state.PhysicsWrapper.OverlapSphereForMiniatures(tmpCenter, diagonals, ModelFactory.LayerMaskMiniaturesHiddenByFogOfWar);
             
             SetMiniaturesVisibilityIfHiddenAsync(minis, false, 0, tabletopController, onComplete, state);
         });

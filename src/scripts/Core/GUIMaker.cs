@@ -129,7 +129,7 @@ public class GUIMaker : IGUIMaker {
 	}
 
 	public void DrawLabelAlignedCentre(GUIContent content, float left, float top, Vector2 size) {
-      GUIStyle labelStyle = GUI.skin.customStyles[17];
+      GUIStyle labelStyle = GUI.skin.customStyles[(int)GUIStyleID.MessageLabel];
       Rect boxRect = new Rect(left, top, size.x, size.y);
 		GUI.Label(boxRect, content, labelStyle);
 	}
@@ -141,7 +141,7 @@ public class GUIMaker : IGUIMaker {
 	}
 
 	public Vector2 LabelAlignedCentreSize(GUIContent content, float maxWidth, out float left) {
-		GUIStyle labelStyle = GUI.skin.customStyles[17];
+		GUIStyle labelStyle = GUI.skin.customStyles[(int)GUIStyleID.MessageLabel];
       Vector2 size = labelStyle.CalcSize(content);
 		size *= SizeFudgeFactor;
 		

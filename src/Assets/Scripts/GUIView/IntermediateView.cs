@@ -20,6 +20,6 @@ public class IntermediateView : GUIView
 
         DrawViewWithTopToolbar(title);
         Vector2 position = new Vector2(Screen.width * 0.5f, GUISpec.Current.ToolbarHeight + (Screen.height - GUISpec.Current.ToolbarHeight) * 0.5f);
-        LabelCentredFittedWithMaxWidth(position, message, GUI.skin.customStyles[17], Screen.width * 0.75f);
+        LabelCentredFittedWithMaxWidth(position, message, GUI.skin.customStyles[(int)GUIStyleID.MessageLabel], Screen.width * 0.75f);
     }
 }
