@@ -18,11 +18,11 @@ public class FogOfWarCombiningQuadNode
 
     protected IMapCombiningRect mapRect;
 
-#region pickleme
+#region Child offsets
     private static Vector2 offset00 = new Vector2(-0.5f, -0.5f), offset10 = new Vector2(0.5f, -0.5f),
         offset01 = new Vector2(-0.5f, 0.5f), offset11 = new Vector2(0.5f, 0.5f);
-    protected static Vector2[] offsetTablet = { offset00, offset10, offset01, offset11 };
-#endregion pickleme
+    protected static Vector2[] childOffsets = { offset00, offset10, offset01, offset11 };
+#endregion Child offsets
 
     protected ISettingsInfo settingsInfo;
 

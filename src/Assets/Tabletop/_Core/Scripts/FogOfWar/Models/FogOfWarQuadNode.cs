@@ -17,7 +17,7 @@ public class FogOfWarQuadNode
 	private static Vector2 offset10 = new Vector2(0.5f, -0.5f);
 	private static Vector2 offset01 = new Vector2(-0.5f, 0.5f);
 	private static Vector2 offset11 = new Vector2(0.5f, 0.5f);
-	protected static Vector2[] offsetTablet = new Vector2[] { offset00, offset10, offset01, offset11 };
+	protected static Vector2[] childOffsets = new Vector2[] { offset00, offset10, offset01, offset11 };
 
 	public bool AllVisible { get; private set; }
 
