@@ -1814,8 +1814,7 @@ public class MeshFactory
     }
 
     private Color32 ColourFromMipPixels(Color32[] pixels, int mipSize, int u, int v) {
-        Color32 thisThing = pixels[v * mipSize + u];
-        return thisThing;
+        return pixels[v * mipSize + u];
     }
 
     private bool ColourIsClear(Color32 colour, Color32 backgroundColour) {
@@ -1830,8 +1829,7 @@ public class MeshFactory
     private Color32 BackgroundColour(Texture2D texture) {
         Color32 result = new Color32(0, 0, 0, 255);
 
-        Color32[] colours = new Color32[texture.width * texture.height];
-        colours = texture.GetPixels32();
+        Color32[] colours = texture.GetPixels32();
         Dictionary<Color32, int> colourCounts = new Dictionary<Color32, int>();
         foreach (Color32 c in colours) {
             int count = 0;
@@ -1858,8 +1856,8 @@ public class MeshFactory
         float xyStepHalved = xyStep * 0.5f;
         for (int i = 0; i < totalColumns; i++) {
             float u = xyStepHalved + (i * xyStep);
-            Color thisThing = portrait.GetPixelBilinear((float)u, (float)v);
-            if (!ColourIsClear(thisThing, minimumColourForNotClear)) {
+            Color colour = portrait.GetPixelBilinear(u, v);
+            if (!ColourIsClear(colour, minimumColourForNotClear)) {
                 colouredColumn = i;
                 break;
             }
@@ -1874,8 +1872,8 @@ public class MeshFactory
 
         for (int i = 0; i < size; i++)
         {
-            Color32 thisThing = ColourFromMipPixels(pixels, size, (int)i, (int)v);
-            if (!ColourIsClear(thisThing, backgroundColour))
+            Color32 colour = ColourFromMipPixels(pixels, size, i, v);
+            if (!ColourIsClear(colour, backgroundColour))
             {
                 colouredColumn = i;
                 break;
@@ -1891,8 +1889,8 @@ public class MeshFactory
 
         for (int i = 0; i < size; i++)
         {
-            Color thisThing = ColourFromMipPixels(pixels, size, (int)i, (int)v);
-            if (!ColourIsClear(thisThing, minimumColourForNotClear))
+            Color colour = ColourFromMipPixels(pixels, size, i, v);
+            if (!ColourIsClear(colour, minimumColourForNotClear))
             {
                 colouredColumn = i;
                 break;
@@ -1908,8 +1906,8 @@ public class MeshFactory
 
         for (int i = size - 1; i >= 0; i--)
         {
-            Color32 thisThing = pixels[v * size + i];
-            if (!ColourIsClear(thisThing, backgroundColour))
+            Color32 colour = pixels[v * size + i];
+            if (!ColourIsClear(colour, backgroundColour))
             {
                 colouredColumn = i;
                 break;
@@ -1925,8 +1923,8 @@ public class MeshFactory
 
         for (int i = size - 1; i >= 0; i--)
         {
-            Color thisThing = pixels[v * size + i];
-            if (!ColourIsClear(thisThing, minimumColourForNotClear))
+            Color colour = pixels[v * size + i];
+            if (!ColourIsClear(colour, minimumColourForNotClear))
             {
                 colouredColumn = i;
                 break;
