@@ -21,15 +21,11 @@ namespace DraleVik
                 if (androidAnalytics != null)
                 {
                     SafeDebug.Log("androidAnalytics instance not null.");
+                    androidAnalytics.Call("startSession");
                 }
                 else
                 {
                     SafeDebug.Log("androidAnalytics is null.");
-                }
-
-                if (androidAnalytics != null)
-                {
-                    androidAnalytics.Call("startSession");
                 }
 
                 if (androidAnalytics != null)
