@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,31 @@ public class TabletopAssetJobsTests
         Assert.Contains("view ViewTabletop", screen);
         Assert.NotNull(Camera.main);                       // the table's camera draws again after the Maps screen
         Assert.IsType<TorvaTia.PlayingMainViewController>(CurrentViewController(game));
+    }
+
+    [Fact]
+    public void TheMapsListMovesWithTheFingerPastItsHeader()
+    {
+        Environment.SetEnvironmentVariable("VTT_SCREEN_WIDTH", "400");   // three maps a row, so the list scrolls
+        Environment.SetEnvironmentVariable("VTT_SCREEN_HEIGHT", "400");
+        try
+        {
+            using var game = new Game();
+            game.Run("call ViewTabletop.OnMapsPressed");
+            float before = LibraryTop(game.Run("show"));
+            game.Run("drag 132 350 132 250");                               // between two maps, further than the header is high
+            Assert.Equal(before - 100, LibraryTop(game.Run("show")), 1f);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VTT_SCREEN_WIDTH", null);
+            Environment.SetEnvironmentVariable("VTT_SCREEN_HEIGHT", null);
+        }
+    }
+
+    static float LibraryTop(string screen)
+    {
+        return float.Parse(Regex.Match(screen, @"Button \([\d.]+, ([\d.]+), [\d.]+, [\d.]+\) ""Library""").Groups[1].Value, CultureInfo.InvariantCulture);
     }
 
     // What MyGUIBehaviour's `viewController = viewController.OnGUI()` holds now.
@@ -132,6 +158,7 @@ public class TabletopAssetJobsTests
         game.Run("call ViewTabletop.OnMiniaturesPressed");
         Assert.Contains("\"Included\"", game.Run("show"));
         game.Run("click Basilisk");
+        game.Run("wait 1");                               // the miniature has dropped onto the table
         Assert.Contains("miniature \"Basilisk\" at (-1.5, 0.0, 1.5), size 1\n", game.Run("show"));
 
         game.Run("call ViewTabletop.OnSettingsPressed");
@@ -139,6 +166,7 @@ public class TabletopAssetJobsTests
         game.Run("call ViewSettings.OnBackPressed");
         game.Run("call ViewTabletop.OnMiniaturesPressed");
         game.Run("click Basilisk");
+        game.Run("wait 1");
 
         string screen = game.Run("show");
         Assert.Contains("11 miniatures", screen);

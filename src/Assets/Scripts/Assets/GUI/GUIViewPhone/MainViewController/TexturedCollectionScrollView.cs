@@ -99,8 +99,8 @@ public class TexturedCollectionScrollView : PhysicsVerticalScrollView
         if (this.ScrollPosition.y < headerHeight)
         {
             GUI.Label(new Rect(0, vertPlace, scrollWidth, headerHeight), headerContent, labelHeaderFooterStyle);
-            vertPlace += headerHeight;
         }
+        vertPlace += headerHeight;
 
         int prevRows = 0;
         GUIStyle nameStyle = GUI.skin.customStyles[ThumbnailNameStyleIndex];
