@@ -40,11 +40,13 @@ public class AssetCollections<T> : IHttpUseStatus, ITexturedAssetCollections, IA
     IApplicationWrapper applicationWrapper;
     private static IApplicationWrapper staticApplicationWrapper = null;
     IGuidWrapper guidWrapper;
+    private static IGuidWrapper staticGuidWrapper;
     IHttpUseStatus httpUseStatus;
     private static IMainThreadTasks staticMainThreadTasks;
     IStorage storage;
     private static IStorage staticStorage;
     ITextureAssetSaver textureAssestSaver;
+    private static ITextureAssetSaver staticTextureAssetSaver;
     TextureCache textureCache;
     public bool Downloading
     {
@@ -86,7 +88,9 @@ public class AssetCollections<T> : IHttpUseStatus, ITexturedAssetCollections, IA
         displayableCollections = new List<AssetCollection<T>>();
         // AssetManager needs these wrappers because it doesn't have access to Unity's MonoBehaviour Update() method.
         applicationWrapper = staticApplicationWrapper;
+        guidWrapper = staticGuidWrapper;
         storage = staticStorage;
+        textureAssestSaver = staticTextureAssetSaver;
         textureCache = new TextureCache(2, storage);
     }
 
@@ -101,10 +105,12 @@ public class AssetCollections<T> : IHttpUseStatus, ITexturedAssetCollections, IA
         this.applicationWrapper = applicationWrapper;
         AssetCollections<T>.staticApplicationWrapper = applicationWrapper;
         this.guidWrapper = guidWrapper;
+        AssetCollections<T>.staticGuidWrapper = guidWrapper;
         AssetCollections<T>.staticMainThreadTasks = mainThreadTasks;
         this.storage = storage;
         AssetCollections<T>.staticStorage = storage;
         this.textureAssestSaver = textureAssestSaver;
+        AssetCollections<T>.staticTextureAssetSaver = textureAssestSaver;
         textureCache = new TextureCache(2, storage);
     }
 
