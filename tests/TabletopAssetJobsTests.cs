@@ -158,7 +158,7 @@ public class TabletopAssetJobsTests
         game.Run("call ViewTabletop.OnMiniaturesPressed");
         Assert.Contains("\"Included\"", game.Run("show"));
         game.Run("click Basilisk");
-        game.Run("wait 1");                               // the miniature has dropped onto the table
+        game.Run("frames 30");                            // a second of game time: the miniature has dropped onto the table
         Assert.Contains("miniature \"Basilisk\" at (-1.5, 0.0, 1.5), size 1\n", game.Run("show"));
 
         game.Run("call ViewTabletop.OnSettingsPressed");
@@ -166,7 +166,7 @@ public class TabletopAssetJobsTests
         game.Run("call ViewSettings.OnBackPressed");
         game.Run("call ViewTabletop.OnMiniaturesPressed");
         game.Run("click Basilisk");
-        game.Run("wait 1");
+        game.Run("frames 30");
 
         string screen = game.Run("show");
         Assert.Contains("11 miniatures", screen);
